@@ -1,0 +1,206 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Club picker used both for the favourite club and for the tournament side. Which profile field a
+/// pick writes depends on how Enable was called.
+/// </summary>
+public class ScreenTeamSelectTournament : Screen
+{
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public Image ImageBackgroundScorchers;
+	public Image ImageBackgroundThunder;
+	public Image ImageBackgroundHurricanes;
+	public Image ImageBackgroundHeat;
+	public Image ImageBackgroundStrikers;
+	public Image ImageBackgroundRenegades;
+	public Image ImageBackgroundSixers;
+	public Image ImageBackgroundStars;
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	private bool selectingFavouriteTeam;
+	
+	//--------------------------------------------------------------------------------------------------------------
+
+	public event System.Action SelectionMade;
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void Enable( bool selectingFavouriteTeam, bool allowBack )
+	{
+		// SelectTeam reads this flag later to decide whether the pick goes to FavouriteTeamIndex
+		// or to the tournament data.
+		this.selectingFavouriteTeam = selectingFavouriteTeam;
+		base.Enable();
+	
+		SceneStructure sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
+		
+		// back button
+		if( allowBack )
+		{
+			sceneStructure.ScreenNavBar.ShowBackButton();
+		}
+		else
+		{
+			sceneStructure.ScreenNavBar.HideBackButton();
+		}
+		
+		// setup screen
+		if( selectingFavouriteTeam )
+		{
+			// Picking a favourite offers no route home, so the user must pick or go back.
+			sceneStructure.ScreenNavBar.HideHomeButton();
+			sceneStructure.ScreenNavBar.Title.text = "SELECT YOUR FAVOURITE CLUB";
+			ScreenManager.Instance.ScreenBackground.SetGenericBackground();
+		}
+		else
+		{
+			sceneStructure.ScreenNavBar.ShowHomeButton();
+			// The title follows the gender chosen in the current scene; only Male gives the BBL
+			// title.
+			sceneStructure.ScreenNavBar.Title.text = (Gender)sceneStructure.GenderSelected == Gender.Male ? "BBL TOURNAMENT" : "WBBL TOURNAMENT";
+		}
+
+		// background and colours
+		ImageBackgroundScorchers.color = PlayerDatabase.TeamColors[ 5 ];
+		ImageBackgroundThunder.color = PlayerDatabase.TeamColors[ 7 ];
+		ImageBackgroundHurricanes.color = PlayerDatabase.TeamColors[ 2 ];
+		ImageBackgroundHeat.color = PlayerDatabase.TeamColors[ 1 ];
+		ImageBackgroundStrikers.color = PlayerDatabase.TeamColors[ 0 ];
+		ImageBackgroundRenegades.color = PlayerDatabase.TeamColors[ 3 ];
+		ImageBackgroundSixers.color = PlayerDatabase.TeamColors[ 6 ];
+		ImageBackgroundStars.color = PlayerDatabase.TeamColors[ 4 ];
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+		
+	public void SelectTeam( int selectedTeamIndex )
+	{
+		ProfileManager profileManager = ProfileManager.Instance;
+		Profile profile = profileManager.Profile;
+
+		// Only profile fields are written here; this method makes no save call.
+		if( this.selectingFavouriteTeam )
+		{
+			profile.FavouriteTeamIndex = selectedTeamIndex;
+		}
+		else
+		{
+			SceneStructure sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
+			// The gender is stored with the team so that tournament screens read it from the
+			// profile rather than from the scene.
+			profile.TournamentData.Gender = sceneStructure.GenderSelected;
+			profile.TournamentData.SelectedTeamIndex = selectedTeamIndex;
+		}
+		
+	}
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonScorchers_OnClick()
+	{
+		// SelectTeam runs before the event, so listeners see the updated profile.
+		SelectTeam( 5 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonThunder_OnClick()
+	{
+		SelectTeam( 7 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonHurricanes_OnClick()
+	{
+		SelectTeam( 2 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonHeat_OnClick()
+	{
+		SelectTeam( 1 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonStrikers_OnClick()
+	{
+		SelectTeam( 0 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonRenegades_OnClick()
+	{
+		SelectTeam( 3 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonSixers_OnClick()
+	{
+		SelectTeam( 6 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+	
+	public void ButtonStars_OnClick()
+	{
+		SelectTeam( 4 );
+		
+		// invoke callback
+		if( this.SelectionMade != null )
+		{
+			this.SelectionMade();
+		}
+	}
+	
+	//--------------------------------------------------------------------------------------------------------------
+}
