@@ -112,7 +112,7 @@ public class Batsman : MonoBehaviour
 
 	private void Start()
 	{
-		dpi = Screen.dpi;
+		dpi = UnityEngine.Screen.dpi;
 
 		sceneGameplay = SceneManager.Instance.CurrentScene as SceneGameplay;
 		sceneGameplay.RunInStartEvent += SceneGameplay_RunInStartEvent;
@@ -577,7 +577,7 @@ public class Batsman : MonoBehaviour
 
 	Vector3 ScreenToClipPosition(Vector3 screenPosition)
 	{
-		Vector3 normalised = new Vector3(screenPosition.x / Screen.width, screenPosition.y / Screen.height, screenPosition.z);
+		Vector3 normalised = new Vector3(screenPosition.x / UnityEngine.Screen.width, screenPosition.y / UnityEngine.Screen.height, screenPosition.z);
 		Vector3 clipPosition = new Vector3(normalised.x * 2.0f - 1.0f, normalised.y * 2.0f - 1.0f, normalised.z);
 		return clipPosition;
 	}
@@ -585,7 +585,7 @@ public class Batsman : MonoBehaviour
 	Vector3 ClipToScreenPosition(Vector3 clipPosition)
 	{
 		Vector3 normalised = new Vector3((clipPosition.x + 1.0f) * 0.5f, (clipPosition.y + 1.0f) * 0.5f, clipPosition.z);
-		Vector3 screenPosition = new Vector3(normalised.x * Screen.width, normalised.y * Screen.height, normalised.z);
+		Vector3 screenPosition = new Vector3(normalised.x * UnityEngine.Screen.width, normalised.y * UnityEngine.Screen.height, normalised.z);
 		return screenPosition;
 	}
 

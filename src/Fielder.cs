@@ -119,7 +119,7 @@ public class Fielder : MonoBehaviour
 
 	void Start()
 	{
-		dpi = Screen.dpi;
+		dpi = UnityEngine.Screen.dpi;
 
 		sceneGameplay = SceneManager.Instance.CurrentScene as SceneGameplay;
 		groundPlane = new Plane(Vector3.up, 0.0f);

@@ -45,7 +45,7 @@ public class GameManager : MonoBehaviour
     private IEnumerator AwakeCoroutine()
     {
         Application.targetFrameRate = 30;
-        Screen.sleepTimeout = SleepTimeout.NeverSleep;
+        UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         // create global manager objects
         int managerCount = managers.Length;
@@ -97,7 +97,7 @@ public class GameManager : MonoBehaviour
         yield return null;
 
         SceneManager sceneManager = SceneManager.Instance;
-        sceneManager.LoadScene(ScreenId.MainMenu, 0.25f, null, LoadingScreen.Type.Normal);        
+        sceneManager.LoadScene("SceneStructure", 0.25f, null, LoadingScreen.Type.Normal);        
     }
     
 	/// <summary>
@@ -145,7 +145,7 @@ public class GameManager : MonoBehaviour
             new object[] { musicTrack.volume, 0.0f },
             1.0f,
             TransitionManager.TransitionLinear,
-            TransitionManager.TransitionLoop.None,
+            1,
             0.0f,
             ReleaseMusicTrack
         );

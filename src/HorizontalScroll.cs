@@ -242,7 +242,7 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             {
                 // Converting to inches keeps the click threshold the same across screen densities;
                 // a dpi of 0 would break this division.
-                Vector2 physicalMousePosition = mousePosition / Screen.dpi;
+                Vector2 physicalMousePosition = mousePosition / UnityEngine.Screen.dpi;
                 float physicalDistanceBetweenMousePositions = Vector2.Distance(initialPhysicalMousePosition, physicalMousePosition);
                 if (physicalDistanceBetweenMousePositions >= ClickThreshold)
                 {
@@ -427,7 +427,7 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         }
 
         Vector2 mousePosition = Input.mousePosition;
-        initialPhysicalMousePosition = mousePosition / Screen.dpi;
+        initialPhysicalMousePosition = mousePosition / UnityEngine.Screen.dpi;
 
         Vector2 initialScrollPosition = GetScrollPosition(mousePosition);
         initialScrollMousePosition = initialScrollPosition;

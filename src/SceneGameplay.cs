@@ -2421,7 +2421,7 @@ public class SceneGameplay : Scene
                  deliveryLengthMaterial.SetColor("_TintColor",new Color(1f, 1f, 1f, fAlpha));
                  for(int aux = 0; aux < deliveryLengthText.Length ; aux++) 
                     deliveryLengthText[aux].color = new Color(1f,1f,1f,4f * fAlpha);
-            }, new object[]{ 0f, 0.25f }, 0.25f, TransitionManager.TransitionSmooth, TransitionManager.UpdateType.Update, 0f, null);
+            }, new object[]{ 0f, 0.25f }, 0.25f, TransitionManager.TransitionSmooth, 1, 0f, null);
             deliveryLengthOn=true;
         }
         else {
@@ -2430,7 +2430,7 @@ public class SceneGameplay : Scene
                  deliveryLengthMaterial.SetColor("_TintColor",new Color(1f, 1f, 1f, fAlpha));
                   for(int aux = 0; aux < deliveryLengthText.Length ; aux++) 
                     deliveryLengthText[aux].color = new Color(1f,1f,1f,4f * fAlpha);
-            }, new object[]{ 0.25f, 0.0f }, 0.25f, TransitionManager.TransitionSmooth, TransitionManager.UpdateType.Update, 0f, null);
+            }, new object[]{ 0.25f, 0.0f }, 0.25f, TransitionManager.TransitionSmooth, 1, 0f, null);
             deliveryLengthOn=false;
         }
         

@@ -123,7 +123,7 @@ public class SceneStructure : Scene
 
         screenQuickPlay.SelectExit += ScreenQuickPlay_SelectExit;
 
-        screenLeagueSelect.SelectIXVITO += ScreenLeagueSelect_SelectIXVITO;
+        screenLeagueSelect.SelectBBL += ScreenLeagueSelect_SelectIXVITO;
         screenLeagueSelect.SelectWBBL += ScreenLeagueSelect_SelectWBBL;
 
         screenTeamSelectTournament.SelectionMade += ScreenTeamSelectTournament_SelectionMade;
@@ -1758,7 +1758,7 @@ public class SceneStructure : Scene
 
         if (screenLeagueSelect != null)
         {
-            screenLeagueSelect.SelectIXVITO -= ScreenLeagueSelect_SelectIXVITO;
+            screenLeagueSelect.SelectBBL -= ScreenLeagueSelect_SelectIXVITO;
             screenLeagueSelect.SelectWBBL -= ScreenLeagueSelect_SelectWBBL;
 
             sm.UnloadScreen(screenLeagueSelect);

@@ -114,7 +114,7 @@ public class ScreenCodes : Screen
         }
         else//success
         {
-            CodeBonus bonus = profile.Codes.CodeBonus(code.ToHash(true));
+            string bonus = profile.Codes.CodeBonus(code.ToHash(true));
             
             //show message in textbox
             feedbackCoroutine = StartCoroutine(ShowFeedback("Unlocked " + bonus));

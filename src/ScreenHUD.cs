@@ -296,7 +296,7 @@ public class ScreenHUD : Screen
 		MatchData matchData = profile.GetCurrentMatchData();
 
 		var barSizeDelta = PowerBarBackground.sizeDelta;
-		float codeMultiplier = profile.Codes.GetBonusTypeTotal(matchData.HumanBatting ? Codes.CodeType.MoreBatting : Codes.CodeType.MoreBowling, false);
+		float codeMultiplier = profile.Codes.GetBonusTypeTotal(matchData.HumanBatting ? Codes.CodeType.Batting : Codes.CodeType.Bowling, false);
 		// The background grows with the bonus total, where 0.05 * 20 equals 1. A bonus of 0.5
 		// therefore adds 120 to the base of 302.
 		float height = PowerBarHeight + (PowerBarCodeHeight * 0.05f * codeMultiplier * 20.0f);
@@ -605,7 +605,7 @@ public class ScreenHUD : Screen
 			new Vector2(0, sideBarPosition.y) },
 			// Width
 		0.2f,
-		TransitionManager.TransitionSmooth,
+		TransitionManager.TransitionSmooth, 1, 0f,
 		delegate()
 		{
 			// The callback may run after this screen is destroyed. Unity's overloaded null check
@@ -909,7 +909,7 @@ public class ScreenHUD : Screen
 
 		if (deliveryData.Type == DeliveryType.Bowled)
 		{
-			if (matchData.BattingTeam.Gender == BowlingGender.Men)
+			if (matchData.BattingTeam.Gender == Gender.Male)
 			{
 				AudioManager.Instance.PlaySoundRandom("sfx_fieldingteam_triumph_", 4);
 			}
@@ -922,7 +922,7 @@ public class ScreenHUD : Screen
 		}
 		else if (deliveryData.Type == DeliveryType.Caught)
 		{
-			if (matchData.BattingTeam.Gender == BowlingGender.Men)
+			if (matchData.BattingTeam.Gender == Gender.Male)
 			{
 				AudioManager.Instance.PlaySoundRandom("sfx_fieldingteam_triumph_", 4);
 			}
@@ -942,7 +942,7 @@ public class ScreenHUD : Screen
 		// Hat trick check
 		if (hatTrickCount >= 3)
 		{
-			if (matchData.BattingTeam.Gender == BowlingGender.Men)
+			if (matchData.BattingTeam.Gender == Gender.Male)
 			{
 				AudioManager.Instance.PlaySoundRandom("sfx_fieldingteam_triumph_", 4);
 			}

@@ -105,12 +105,12 @@ public class ScreenQuickPlay : Screen
         Title.color = new Color(1f, 1f, 1f, 0f);
         Description.color = new Color(1f, 1f, 1f, 0f);
 
-        stateChooseLeague = new State(StateChooseLeague_Enter);
-        stateChoosePlayerTeam = new State(StateChoosePlayerTeam_Enter);
-        stateChooseAITeam = new State(StateChooseAITeam_Enter);
-        stateChooseBatBowl = new State(StateChooseBatBowl_Enter);
-        stateChooseOvers = new State(StateChooseOvers_Enter);
-        stateStartMatch = new State(StateStartMatch_Enter);
+        stateChooseLeague = new State(StateChooseLeague_Enter, null, null);
+        stateChoosePlayerTeam = new State(StateChoosePlayerTeam_Enter, null, null);
+        stateChooseAITeam = new State(StateChooseAITeam_Enter, null, null);
+        stateChooseBatBowl = new State(StateChooseBatBowl_Enter, null, null);
+        stateChooseOvers = new State(StateChooseOvers_Enter, null, null);
+        stateStartMatch = new State(StateStartMatch_Enter, null, null);
         stateMachine = new StateMachine();
 
         // The logo atlas must be loaded before CreateTeamLogoPages, which reads sprites from it.

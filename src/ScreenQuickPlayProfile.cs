@@ -153,7 +153,7 @@ public class ScreenQuickPlayProfile : Screen
 		Team2Name.color = PlayerDatabase.TeamColors[bowlIndex];
 		Team2Logo.sprite = atlas.GetSprite(PlayerDatabase.TeamLogoHashes[bowlIndex]);
 		// The second team has not batted if it has no deliveries and no extras.
-		Team2Score.text = otherTeam.GetDeliveryData().Count == 0 && otherTeam.Extras == 0
+		Team2Score.text = otherTeam.GetDeliveryData(false).Count == 0 && otherTeam.Extras == 0
 			? "YET TO BAT"
 			: string.Format("{0}/{1} ({2}.{3})", otherTeam.Wickets, otherTeam.Score, team1Balls / 6, team1Balls % 6);
 

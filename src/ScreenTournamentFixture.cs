@@ -447,7 +447,7 @@ public class ScreenTournamentFixture : Screen
 		{
 			0f,
 			1f
-		}, 0.25f, new Func<float, float>(TransitionManager.TransitionSmooth), TransitionManager.CallbackPeriod.PreAndPostCallback, 0f, delegate
+		}, 0.25f, new Func<float, float>(TransitionManager.TransitionSmooth), 1, 0f, delegate
 		{
 			fixtureEnableGroup.interactable = true;
 			fixtureEnableGroup.blocksRaycasts = true;

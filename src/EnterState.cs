@@ -1,0 +1,4 @@
+/// <summary>
+/// A State's Enter handler; StateMachine passes itself.
+/// </summary>
+public delegate void EnterState(StateMachine stateMachine);

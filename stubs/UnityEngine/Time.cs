@@ -1,0 +1,17 @@
+// Stand-in for Unity's UnityEngine.Time (Unity is not here): advanced by EngineHost.RunFrame.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float timeScale { get; set; } = 1f;
+        public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float time { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float realtimeSinceStartup
+        {
+            get { return unscaledTime; }
+        }
+        public static int frameCount { get; internal set; }
+    }
+}
