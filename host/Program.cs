@@ -135,13 +135,14 @@ public static class Program
         }
     }
 
-    /// <summary>What the player sees: each enabled screen and the texts on it.</summary>
+    /// <summary>What the player sees: each enabled screen, the texts on it and the art its images show.</summary>
     private static void Show()
     {
         foreach (Screen screen in EngineHost.FindAll<Screen>().Where(s => s.Enabled))
         {
             var texts = screen.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t));
-            Console.WriteLine("[" + screen.name + "] " + string.Join(" | ", texts));
+            var sprites = screen.GetComponentsInChildren<Image>().Where(i => i.sprite).Select(i => "<" + i.sprite.name + ">");
+            Console.WriteLine("[" + screen.name + "] " + string.Join(" | ", texts.Concat(sprites)));
         }
     }
 }
