@@ -334,6 +334,8 @@ public class Profile
         {
             int hash = kvp.Key;
             CodeMessage codeMessage = kvp.Value;
+            // A code unlocked before registration was stored with userid -1; it goes with the id the server gave.
+            codeMessage.userid = UserID;
 
             // send the thing
             string requestString = JsonConvert.SerializeObject(codeMessage);

@@ -1563,8 +1563,7 @@ public class SceneStructure : Scene
 		yield return ScreenManager.Instance.FadeDown(0.25f);
 
         ScreenRegister_Disable();
-        ScreenNavBar.Disable();
-        screenTitle.Enable();
+        ScreenCodes_Enable();
 
         ProfileManager profileManager = ProfileManager.Instance;
         Profile profile = profileManager.Profile;

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class CoreRulesTests
+{
+    [Fact]
+    public void StateMachineExitsThenEntersAndSkipsSelfOnlyWhenAsked()
+    {
+        var log = new List<string>();
+        State a = null;
+        a = new State(m => log.Add("enter a " + (m.CurrentState == a)), null, m => log.Add("exit a"));
+        var b = new State(m => log.Add("enter b"), m => log.Add("update b"), null);
+        var machine = new StateMachine(a);
+
+        machine.ChangeState(a, false);
+        machine.ChangeState(a);
+        machine.ChangeState(b);
+        machine.Update();
+
+        Assert.Equal(new[] { "enter a True", "exit a", "enter a True", "exit a", "enter b", "update b" }, log);
+    }
+
+    private class Runner : MonoBehaviour
+    {
+    }
+
+    [Fact]
+    public void WaitForJobsEndsWhenAllAreDoneAndCallsEachCallbackOnce()
+    {
+        TestGame.Setup();
+        bool first = false, second = false;
+        int callbacks = 0;
+        var jobs = new List<Job> { new Job(() => first, () => callbacks++), new Job(() => second, () => callbacks++) };
+        Coroutine wait = new GameObject("Runner").AddComponent<Runner>().StartCoroutine(Job.WaitForJobs(jobs));
+
+        first = true;
+        TestGame.Run(0.2f);
+        Assert.Equal(2, jobs.Count);
+        second = true;
+        TestGame.Run(0.1f);
+
+        Assert.Equal(2, callbacks);
+        Assert.Empty(jobs);
+    }
+}
