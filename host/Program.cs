@@ -81,11 +81,11 @@ public static class Program
         }
     }
 
-    /// <summary>The loaded screen, or scene, of that name.</summary>
+    /// <summary>The loaded screen, scene or loading screen of that name.</summary>
     private static MonoBehaviour Find(string name)
     {
         MonoBehaviour found = EngineHost.FindAll<MonoBehaviour>()
-            .Where(b => b is Screen || b is Scene)
+            .Where(b => b is Screen || b is Scene || b is LoadingScreen)
             .FirstOrDefault(b => b.name == name || b.GetType().Name == name);
         return found ?? throw new ArgumentException("no screen or scene named " + name);
     }
@@ -135,7 +135,7 @@ public static class Program
         }
     }
 
-    /// <summary>What the player sees: each enabled screen, the texts on it and the art its images show.</summary>
+    /// <summary>What the player sees: each enabled screen's texts and art, and the loading screen's texts.</summary>
     private static void Show()
     {
         foreach (Screen screen in EngineHost.FindAll<Screen>().Where(s => s.Enabled))
@@ -143,6 +143,12 @@ public static class Program
             var texts = screen.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t));
             var sprites = screen.GetComponentsInChildren<Image>().Where(i => i.sprite).Select(i => "<" + i.sprite.name + ">");
             Console.WriteLine("[" + screen.name + "] " + string.Join(" | ", texts.Concat(sprites)));
+        }
+        LoadingScreen loading = ScreenManager.Instance ? ScreenManager.Instance.LoadingScreen : null;
+        if (loading && loading.ThisCanvasGroup.alpha > 0f)
+        {
+            var texts = loading.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t)).Distinct();
+            Console.WriteLine("[LoadingScreen] " + string.Join(" | ", texts));
         }
     }
 }

@@ -355,6 +355,20 @@ public class Batsman : MonoBehaviour
 			battingStroke.FrameCount = duration * animationClip.frameRate;
 			battingStroke.NameHash = name.ToHash();
 		}
+
+		// The fixed table holds the strokes in this list's order, as ReadTriangulationData bakes
+		// them, so each entry takes its stroke's name from here.
+		foreach (TriangulationData[][] strokes in BatsmanStrokeTriangulationData.TriangulationData)
+		{
+			for (int i = 0; i < strokes.Length; ++i)
+			{
+				foreach (TriangulationData triangulationData in strokes[i])
+				{
+					triangulationData.StrokeName = BattingStrokes[i].LuaName;
+					triangulationData.StrokeNameHash = BattingStrokes[i].NameHash;
+				}
+			}
+		}
 	}
 
 	private void CustomiseAppearance()

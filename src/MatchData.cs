@@ -212,7 +212,7 @@ public class MatchData
          if (SuperOver) {
             // In a super over the team that batted first in the match bats second, so the match
             // can only end during its turn and not on a tie.
-            if (BattingTeam == TeamBattingFirst && BattingTeam.Score != TeamBattingFirst.Score) {
+            if (BattingTeam == TeamBattingFirst && BattingTeam.SuperOver.Score != TeamBattingSecond.SuperOver.Score) {
                matchComplete = true;
             }
          }
@@ -278,9 +278,8 @@ public class MatchData
             BattingTeam.LastWicketBowledBy = bowlingPlayer.PlayerIndex;
             BattingTeam.LastWicketCaughtBy = catchingPlayerIndex;
 
-            // The innings counts as complete when the stored deliveries, extras included, equal
-            // the full allotment of balls.
-            BattingTeam.GetNextBatsman(battingPlayer.PlayerIndex, deliveryDataSet.Count == MaxOversChosen * 6);
+            // The innings counts as complete when this is the last legal ball of the allotment.
+            BattingTeam.GetNextBatsman(battingPlayer.PlayerIndex, BowlingTeam.ValidBallsDelivered + 1 == MaxOversChosen * 6);
             BattingTeam.LastWicketPlayerIndex = battingPlayer.PlayerIndex;
 
             // A dismissal counts as a legal ball and a dot for the bowler.
@@ -365,6 +364,7 @@ public class MatchData
             BattingTeam.LastWicketCaughtBy = catchingPlayerIndex;
 
             battingPlayer.OutInSuperOver = true;
+            battingPlayer.BallsFacedSuperOver++;
 
             BattingTeam.GetNextBatsmanForSuperOver(battingPlayer.PlayerIndex);
             BattingTeam.LastWicketPlayerIndex = battingPlayer.PlayerIndex;
@@ -378,7 +378,8 @@ public class MatchData
          case DeliveryType.NoBall:
          case DeliveryType.Wide:
             BattingTeam.SuperOver.Extras++;
-            BattingTeam.SuperOver.Score += 1;
+            BattingTeam.SuperOver.Score += score + 1;
+            battingPlayer.ScoreSuperOver += score;
 
             if (score == 4) {
                battingPlayer.FoursInSuperOver++;

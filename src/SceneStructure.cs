@@ -660,6 +660,10 @@ public class SceneStructure : Scene
 
         yield return ScreenManager.Instance.FadeDown(0.25f);
 
+        // This is disabled before the next screen is enabled, so the listeners that screen adds
+        // are kept.
+        ScreenFavouriteTeam_Disable();
+
         // The player returns to the screen they came from: the title screen, which hides the nav
         // bar, or the options screen, which needs the nav bar.
         if (favouriteTeamOrigin == FavouriteTeamOrigin.TileScreen)
@@ -675,10 +679,6 @@ public class SceneStructure : Scene
         // The background is reloaded for the newly chosen favourite team while the screen is faded
         // down.
         ScreenManager.Instance.ScreenBackground.LoadNewTeamBackground();
-
-        // This is disabled after the next screen has been enabled, so the listeners that screen
-        // just added are cleared here as well.
-        ScreenFavouriteTeam_Disable();
 
         ProfileManager profileManager = ProfileManager.Instance;
         // Save the favourite team choice before fading back up.

@@ -31,7 +31,7 @@ public class TriangulationData
     /// fps. The contact plane is at the point's z. The vertices are the bat tip over the blend grid
     /// in the order the bake uses, k = i * 3 + j for X = -1 + i and Y = 0.5 * j: 1 m across per
     /// step of X, and from the point's height up to 1.5 m above it over Y. The point's x and the
-    /// facing have no field to go to. The stroke's name is not among the arguments.
+    /// facing have no field to go to. Batsman.InitialiseBattingStrokeData names the stroke.
     /// </summary>
     public TriangulationData(Vector3 contactPoint, Vector3 batDirection, float animDuration, int animFrame)
     {

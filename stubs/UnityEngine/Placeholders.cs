@@ -3,8 +3,9 @@
 // A placeholder is a game object named after the missing asset, carrying the script of that name when there
 // is one. Each null public or [SerializeField] field of its components is filled, as the prefab would have:
 //  - a GameObject field: a blank child object; a Transform field: the transform of a blank child;
-//  - a component field: a blank child carrying that component (an abstract script type: its first concrete
-//    subclass by name); fields of singleton scripts (with a static Instance) and scenes stay null;
+//  - a component field: the placeholder's own (or a parent's) component of that type when there is one, else
+//    a blank child carrying it (an abstract script type: its first concrete subclass by name); fields of
+//    singleton scripts (with a static Instance) and scenes stay null;
 //  - an art or asset field (Sprite, AudioClip, Material ...): a blank asset named after the field;
 //  - a string: ""; a [Serializable] class or a struct: its fields filled by the same rule;
 //  - an array or list, null or empty: ArrayLength entries filled by the same rule, or, for assets, one blank asset per line
@@ -88,6 +89,16 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
+                for (Transform t = owner.transform; t != null; t = t.parent)
+                {
+                    foreach (Component c in t.gameObject.components)
+                    {
+                        if (type.IsInstanceOfType(c))
+                        {
+                            return c;
+                        }
+                    }
+                }
                 Type concrete = type.IsAbstract ? ConcreteSubclass(type) : type;
                 if (concrete == null || IsSingleton(concrete))
                 {

@@ -8,20 +8,33 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>
-    /// A web request that runs while the frames go on; isDone turns true when the answer (or an
-    /// error) has arrived. When the variable CRICKET_API_HOST is set (e.g. http://127.0.0.1:5080),
-    /// URLs on api.studio.example go to that base instead, path kept.
+    /// A web request sent in the background. The host's frames run faster than real time, so the
+    /// answer (or an error) is taken as arriving on the next frame: from then on isDone waits for it.
+    /// When the variable CRICKET_API_HOST is set (e.g. http://127.0.0.1:5080), URLs on
+    /// api.studio.example go to that base instead, path kept.
     /// </summary>
     public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        private volatile bool done;
+        private readonly Task sending;
+        private readonly int frame = Time.frameCount;
 
         public string error { get; private set; }
         public string text { get; private set; }
-        public bool isDone { get { return done; } }
-        public override bool keepWaiting { get { return !done; } }
+        public bool isDone
+        {
+            get
+            {
+                if (Time.frameCount == frame)
+                {
+                    return false;
+                }
+                sending.Wait();
+                return true;
+            }
+        }
+        public override bool keepWaiting { get { return !isDone; } }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -38,7 +51,7 @@ namespace UnityEngine
                     request.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 }
             }
-            Task.Run(() => Send(request));
+            sending = Task.Run(() => Send(request));
         }
 
         private static string Redirect(string url)
@@ -69,7 +82,6 @@ namespace UnityEngine
             {
                 error = e.Message;
             }
-            done = true;
         }
 
         public void Dispose()
