@@ -4,8 +4,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 port=${CRICKET_SERVER_PORT:-5080}
-dotnet build -nologo -v q stubs/GameServer/GameServer.csproj >&2
-dotnet build -nologo -v q host/Host.csproj >&2
+dotnet build -nologo -v q "-clp:NoSummary;ErrorsOnly" stubs/GameServer/GameServer.csproj >&2
+dotnet build -nologo -v q "-clp:NoSummary;ErrorsOnly" host/Host.csproj >&2
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT

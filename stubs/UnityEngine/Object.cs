@@ -213,7 +213,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo f)
         {
-            return !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
+            return !f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
                 && !typeof(Delegate).IsAssignableFrom(f.FieldType);
         }
