@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -140,15 +141,18 @@ public static class Program
     {
         foreach (Screen screen in EngineHost.FindAll<Screen>().Where(s => s.Enabled))
         {
-            var texts = screen.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t));
             var sprites = screen.GetComponentsInChildren<Image>().Where(i => i.sprite).Select(i => "<" + i.sprite.name + ">");
-            Console.WriteLine("[" + screen.name + "] " + string.Join(" | ", texts.Concat(sprites)));
+            Console.WriteLine("[" + screen.name + "] " + string.Join(" | ", Texts(screen).Concat(sprites)));
         }
         LoadingScreen loading = ScreenManager.Instance ? ScreenManager.Instance.LoadingScreen : null;
         if (loading && loading.ThisCanvasGroup.alpha > 0f)
         {
-            var texts = loading.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t)).Distinct();
-            Console.WriteLine("[LoadingScreen] " + string.Join(" | ", texts));
+            Console.WriteLine("[LoadingScreen] " + string.Join(" | ", Texts(loading).Distinct()));
         }
+    }
+
+    private static IEnumerable<string> Texts(Component root)
+    {
+        return root.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t));
     }
 }

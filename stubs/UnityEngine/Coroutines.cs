@@ -91,13 +91,6 @@ namespace UnityEngine
                 return Time.frameCount >= doneFrame;
             }
         }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class ResourceRequest : AsyncOperation

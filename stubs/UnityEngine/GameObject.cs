@@ -53,10 +53,6 @@ namespace UnityEngine
             get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
 
-        public string tag { get; set; } = "Untagged";
-
-        public int layer { get; set; }
-
         public void SetActive(bool value)
         {
             if (value == activeSelfValue)

@@ -1,5 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input (Unity is not here): static state that the host or a test sets.
-using System.Collections.Generic;
+// Stand-in for Unity's UnityEngine.Input (Unity is not here): no pointer or keys are down.
 
 namespace UnityEngine
 {
@@ -10,25 +9,17 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly Dictionary<KeyCode, int> downFrames = new Dictionary<KeyCode, int>();
-
-        /// <summary>The pointer in screen pixels; the setter is host-facing, not Unity's API.</summary>
-        public static Vector3 mousePosition { get; set; }
-
-        /// <summary>Host-facing, not Unity's API: the key goes down (and is held) during the next frame.</summary>
-        public static void PressKey(KeyCode key)
-        {
-            downFrames[key] = Time.frameCount + 1;
-        }
+        /// <summary>No pointer and no keyboard here: the host passes taps to the screens' handlers.</summary>
+        public static Vector3 mousePosition { get; }
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return downFrames.TryGetValue(key, out int frame) && frame == Time.frameCount;
+            return false;
         }
 
         public static bool GetKey(KeyCode key)
         {
-            return GetKeyDown(key);
+            return false;
         }
     }
 }

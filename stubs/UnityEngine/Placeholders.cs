@@ -53,12 +53,18 @@ namespace UnityEngine
             return go;
         }
 
+        private static Dictionary<string, Type> scripts;
+
+        /// <summary>The loaded script type of that name, looked up once across the loaded assemblies.</summary>
         public static Type FindScript(string name)
         {
-            return AppDomain.CurrentDomain.GetAssemblies()
+            scripts ??= AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic && a.GetName().Name != "xunit.core")
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
+                .Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+                .GroupBy(t => t.Name)
+                .ToDictionary(g => g.Key, g => g.First());
+            return scripts.TryGetValue(name, out Type script) ? script : null;
         }
 
         public static void Fill(Component c, int depth)
@@ -160,7 +166,7 @@ namespace UnityEngine
             return child;
         }
 
-        private static Object Asset(Type type, string name)
+        internal static Object Asset(Type type, string name)
         {
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;

@@ -72,7 +72,7 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string[] names = ReadLines(path) ?? new string[0];
-            return names.Select(n => { var a = (T)Activator.CreateInstance(typeof(T), true); a.name = n; return a; }).ToArray();
+            return names.Select(n => (T)Placeholders.Asset(typeof(T), n)).ToArray();
         }
 
         public static ResourceRequest LoadAsync(string path)

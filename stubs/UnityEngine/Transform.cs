@@ -1,10 +1,9 @@
 // Stand-in for Unity's UnityEngine.Transform (Unity is not here): a real hierarchy with local and world matrices.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
@@ -169,20 +168,6 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public Vector3 TransformPoint(Vector3 point)
-        {
-            return localToWorldMatrix.MultiplyPoint3x4(point);
-        }
-
-        public Vector3 InverseTransformPoint(Vector3 point)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(point);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
-        }
     }
 
     /// <summary>Every game object's transform here is a RectTransform, as every UI object's is in Unity.</summary>
