@@ -2145,8 +2145,9 @@ public class Batsman : MonoBehaviour
 				bool stumpsIntersect = stumps.TestTrajectoryIntersection(lbwBallTrajectory);
 				
 				// After the deflection, LBW is only given out if the new trajectory does not hit
-				// the stumps itself.
-				if(!stumpsIntersect)
+				// the stumps itself, and only when TrySetWicket made the delivery LBW (not on a
+				// no-ball or free hit, which HitBall has already scored).
+				if(!stumpsIntersect && Profile.GetCurrentDeliveryData().Type == DeliveryType.LBW)
 				{
 					sceneGameplay.Batting_OutLBW();
 				}
