@@ -44,6 +44,9 @@ public static class Program
                     case "type":
                         Type(words[1], words.Length > 2 ? words[2] : "");
                         break;
+                    case "key":
+                        EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                        break;
                     case "show":
                         Show();
                         break;
@@ -82,13 +85,27 @@ public static class Program
         }
     }
 
-    /// <summary>The loaded screen, scene or loading screen of that name.</summary>
+    /// <summary>The shown screen, the loaded scene or the loading screen while it is up, of that name; null, said, when it is not shown.</summary>
     private static MonoBehaviour Find(string name)
     {
-        MonoBehaviour found = EngineHost.FindAll<MonoBehaviour>()
-            .Where(b => b is Screen || b is Scene || b is LoadingScreen)
-            .FirstOrDefault(b => b.name == name || b.GetType().Name == name);
-        return found ?? throw new ArgumentException("no screen or scene named " + name);
+        MonoBehaviour[] named = EngineHost.FindAll<MonoBehaviour>()
+            .Where(b => (b is Screen || b is Scene || b is LoadingScreen) && (b.name == name || b.GetType().Name == name)).ToArray();
+        if (named.Length == 0)
+        {
+            throw new ArgumentException("no screen or scene named " + name);
+        }
+        MonoBehaviour found = named.FirstOrDefault(Shown);
+        if (found == null)
+        {
+            Console.WriteLine(name + " is not shown");
+        }
+        return found;
+    }
+
+    /// <summary>An enabled screen, the loaded scene, or the loading screen while it is up.</summary>
+    private static bool Shown(MonoBehaviour b)
+    {
+        return b is Screen screen ? screen.Enabled : !(b is LoadingScreen loading) || loading.ThisCanvasGroup.alpha > 0f;
     }
 
     private static (MonoBehaviour, string) Target(string path)
@@ -101,6 +118,10 @@ public static class Program
     private static void Tap(string path, string arg)
     {
         var (target, member) = Target(path);
+        if (target == null)
+        {
+            return;
+        }
         FieldInfo field = target.GetType().GetField(member);
         if (field != null && field.GetValue(target) is Button button)
         {
@@ -121,6 +142,10 @@ public static class Program
     private static void Type(string path, string text)
     {
         var (target, member) = Target(path);
+        if (target == null)
+        {
+            return;
+        }
         object field = target.GetType().GetField(member).GetValue(target);
         switch (field)
         {
@@ -141,11 +166,11 @@ public static class Program
     {
         foreach (Screen screen in EngineHost.FindAll<Screen>().Where(s => s.Enabled))
         {
-            var sprites = screen.GetComponentsInChildren<Image>().Where(i => i.sprite).Select(i => "<" + i.sprite.name + ">");
+            var sprites = screen.GetComponentsInChildren<Image>().Where(i => i.sprite && !Hidden(i)).Select(i => "<" + i.sprite.name + ">");
             Console.WriteLine("[" + screen.name + "] " + string.Join(" | ", Texts(screen).Concat(sprites)));
         }
         LoadingScreen loading = ScreenManager.Instance ? ScreenManager.Instance.LoadingScreen : null;
-        if (loading && loading.ThisCanvasGroup.alpha > 0f)
+        if (loading && Shown(loading))
         {
             Console.WriteLine("[LoadingScreen] " + string.Join(" | ", Texts(loading).Distinct()));
         }
@@ -153,6 +178,19 @@ public static class Program
 
     private static IEnumerable<string> Texts(Component root)
     {
-        return root.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t));
+        return root.GetComponentsInChildren<Text>().Where(t => !Hidden(t)).Select(t => t.text).Where(t => !string.IsNullOrWhiteSpace(t));
+    }
+
+    /// <summary>Whether a CanvasGroup at alpha 0 on the object or one above it hides it (inactive objects are never found).</summary>
+    private static bool Hidden(Component c)
+    {
+        for (Transform t = c.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponents<CanvasGroup>().Any(g => g.alpha <= 0f))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 }

@@ -205,7 +205,13 @@ public class MenuTests
         Assert.IsType<SceneGameplay>(SceneManager.Instance.CurrentScene);
         LoadingScreen loading = ScreenManager.Instance.LoadingScreen;
         Assert.Equal(1f, loading.ThisCanvasGroup.alpha);
-        Assert.Contains("HEAT", loading.MatchTitle.text);
+        TournamentDatabase.Match next = TournamentDatabase.Instance.GetNextMatch(DateTime.Now, 1, Gender.Male, out bool doubleHeader);
+        if (next == null)
+        {
+            Assert.Equal(0f, loading.NextMatchCanvasGroup.alpha);
+            return;
+        }
+        Assert.Equal(next.HomeTeamIndex >= 0 ? PlayerDatabase.TeamNamesNoLocCaps[next.HomeTeamIndex] + " v " + PlayerDatabase.TeamNamesNoLocCaps[next.AwayTeamIndex] : next.Name.ToUpper(), loading.MatchTitle.text);
         Assert.Equal(1f, loading.NextMatchBuyTicketsCanvasGroup.alpha);
 
         TextWriter console = Console.Out;
@@ -219,7 +225,27 @@ public class MenuTests
         {
             Console.SetOut(console);
         }
-        Assert.StartsWith("OpenURL: https://tickets.example/ixvito/", printed.ToString());
+        Assert.Equal("OpenURL: " + next.BuyTicketsURL, printed.ToString().Trim());
+    }
+
+    [Fact]
+    public void TheBackKeyOnTheTitleAsksToExitNoClosesItAndYesQuits()
+    {
+        StartWithHeat();
+        var exit = (ScreenConfirmation)ScreenManager.Instance.GetScreen("ScreenConfirmationExit".ToHash(true));
+        EngineHost.PressKey(KeyCode.Escape);
+        TestGame.Run(1f);
+        Assert.True(exit.Enabled);
+        Assert.Equal("EXIT GAME?", exit.MessageText.text);
+
+        Tap(() => exit.Button_Click(1));
+        Assert.False(exit.Enabled);
+        Assert.False(Application.isQuitting);
+
+        EngineHost.PressKey(KeyCode.Escape);
+        TestGame.Run(1f);
+        Tap(() => exit.Button_Click(0));
+        Assert.True(Application.isQuitting);
     }
 
     [Fact]

@@ -69,10 +69,11 @@ public class ServerTests : IDisposable
         Assert.Null(profile.UnsentRegisterMessage);
 
         form.EmailAddress.text = "ann@example.com";
+        form.GenderInfo.value = 1;
         form.ButtonConfirm_OnClick();
         ScreenCodes codes = TestGame.Find<ScreenCodes>();
         TestGame.RunUntil(() => profile.UserID == 1 && codes.Enabled, 10f);
-        Assert.Contains("POST /game/user/create {\"FirstName\":\"Ann\",\"LastName\":\"Lee\",\"Email\":\"ann@example.com\"", printed.ToString());
+        Assert.Contains("POST /game/user/create {\"FirstName\":\"Ann\",\"LastName\":\"Lee\",\"Email\":\"ann@example.com\",\"Club\":\"Adelaide Strikers\",\"Gender\":\"Female\"", printed.ToString());
 
         codes.EnableCodes_OnValueChanged(false);
         Assert.Equal(0.25f, codes.CodesParent.alpha);

@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get; internal set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isQuitting { get; private set; }
+        public static bool isQuitting { get; internal set; }
 
         public static void OpenURL(string url)
         {

@@ -1,5 +1,5 @@
 // Not Unity's API: the one host-facing entry of the engine stand-in. The host program and the tests set the
-// Resources folder and the save folder, then run frames; this plays the part of Unity's player loop.
+// Resources folder and the save folder, then run frames and press keys; this plays the part of Unity's player loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,6 +44,14 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
+            Input.held = null;
+            Application.isQuitting = false;
+        }
+
+        /// <summary>Holds that key down for the next frame, as a player's press (Escape is the Android back key).</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Input.held = key;
         }
 
         /// <summary>
@@ -71,6 +79,7 @@ namespace UnityEngine
             Broadcast("LateUpdate");
             Resume(true);
             FlushDestroyed();
+            Input.held = null;
         }
 
         /// <summary>Live objects of a type, for the host's look at the screens.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Input (Unity is not here): no pointer or keys are down.
+// Stand-in for Unity's UnityEngine.Input (Unity is not here): no pointer; a key is down only in the frame after the
+// host presses it (EngineHost.PressKey).
 
 namespace UnityEngine
 {
@@ -9,17 +10,20 @@ namespace UnityEngine
 
     public static class Input
     {
-        /// <summary>No pointer and no keyboard here: the host passes taps to the screens' handlers.</summary>
+        /// <summary>The key the host pressed, held down for one frame.</summary>
+        internal static KeyCode? held;
+
+        /// <summary>No pointer here: the host passes taps to the screens' handlers.</summary>
         public static Vector3 mousePosition { get; }
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return held == key;
         }
 
         public static bool GetKey(KeyCode key)
         {
-            return false;
+            return held == key;
         }
     }
 }

@@ -3,6 +3,8 @@
 // A placeholder is a game object named after the missing asset, carrying the script of that name when there
 // is one. Each null public or [SerializeField] field of its components is filled, as the prefab would have:
 //  - a GameObject field: a blank child object; a Transform field: the transform of a blank child;
+//  - a component field named after its engine component type (CanvasGroup CanvasGroup): that component on the
+//    script's own object, as in Unity a canvas group fades the object it sits on and its children;
 //  - a component field: the placeholder's own (or a parent's) component of that type when there is one, else
 //    a blank child carrying it (an abstract script type: its first concrete subclass by name); fields of
 //    singleton scripts (with a static Instance) and scenes stay null;
@@ -11,7 +13,8 @@
 //  - an array or list, null or empty: ArrayLength entries filled by the same rule, or, for assets, one blank asset per line
 //    of the Resources file named like the placeholder (the atlases' sprite names);
 // three levels deep at most. Asked by GetComponent for a component it lacks, a placeholder object adds a
-// blank one (filled by this rule); a placeholder Dropdown has ArrayLength blank options.
+// blank one (filled by this rule). A placeholder Dropdown's options are the lines of the Resources file named like
+// the dropdown in the placeholder's folder (Screens/ScreenRegister/FavouriteClub), else ArrayLength blank ones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,12 +31,16 @@ namespace UnityEngine
         [ThreadStatic]
         private static string[] partNames;
 
+        [ThreadStatic]
+        private static string folder;
+
         /// <summary>A placeholder prefab (an asset) for a missing prefab or scene at this Resources path.</summary>
         public static GameObject Create(string path, Type wanted, bool asAsset)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
             var go = new GameObject(name, asAsset) { placeholder = true };
             partNames = Resources.ReadLines(path);
+            folder = path.Substring(0, path.LastIndexOf('/') + 1);
             try
             {
                 Type script = FindScript(name);
@@ -49,6 +56,7 @@ namespace UnityEngine
             finally
             {
                 partNames = null;
+                folder = null;
             }
             return go;
         }
@@ -95,6 +103,10 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
+                if (name == type.Name && !typeof(MonoBehaviour).IsAssignableFrom(type))
+                {
+                    return owner.GetComponent(type);
+                }
                 for (Transform t = owner.transform; t != null; t = t.parent)
                 {
                     foreach (Component c in t.gameObject.components)
@@ -134,9 +146,10 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
-                for (int i = 0; i < ArrayLength; i++)
+                string[] options = type == typeof(List<UI.Dropdown.OptionData>) ? Resources.ReadLines(folder + owner.name) : null;
+                for (int i = 0; i < (options?.Length ?? ArrayLength); i++)
                 {
-                    list.Add(Make(type.GetGenericArguments()[0], name + i, owner, depth));
+                    list.Add(options != null ? new UI.Dropdown.OptionData { text = options[i] } : Make(type.GetGenericArguments()[0], name + i, owner, depth));
                 }
                 return list;
             }

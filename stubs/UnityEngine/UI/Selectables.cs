@@ -41,7 +41,7 @@ namespace UnityEngine.UI
             public string text;
         }
 
-        /// <summary>A public field, so a placeholder Dropdown gets blank options (see Placeholders).</summary>
+        /// <summary>A public field, so a placeholder Dropdown gets its options (see Placeholders).</summary>
         public List<OptionData> options = new List<OptionData>();
 
         public int value { get; set; }
