@@ -205,7 +205,7 @@ public class MenuTests
         Assert.IsType<SceneGameplay>(SceneManager.Instance.CurrentScene);
         LoadingScreen loading = ScreenManager.Instance.LoadingScreen;
         Assert.Equal(1f, loading.ThisCanvasGroup.alpha);
-        TournamentDatabase.Match next = TournamentDatabase.Instance.GetNextMatch(DateTime.Now, 1, Gender.Male, out bool doubleHeader);
+        TournamentDatabase.Match next = TournamentDatabase.Instance.GetNextMatch(DateTime.Now, 1, Gender.Male, out _);
         if (next == null)
         {
             Assert.Equal(0f, loading.NextMatchCanvasGroup.alpha);
