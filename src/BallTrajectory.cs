@@ -381,7 +381,7 @@ public class BallTrajectory : MonoBehaviour {
 			} else {
 				pos.x = Parabolas[n-1].TargetPos.x;
 				pos.y = 0;
-				pos.z = Parabolas[n-1].TargetPos.y;
+				pos.z = Parabolas[n-1].TargetPos.z;
 			}
 		} else {
 			pos.x = 0;
@@ -537,8 +537,8 @@ public class BallTrajectory : MonoBehaviour {
 		float xDelta = xSpeed * flightTime;
 		float yDelta = ySpeed * flightTime;
 	
-		// Bounce points sit at BallRadius height, matching the raised first target.
-		Vector3 newBouncePos = new Vector3(bounceInfo.OriginPos.x+xDelta,BallRadius,bounceInfo.OriginPos.z+yDelta);
+		// Bounce points keep the height of the raised first target, where each flight lands again.
+		Vector3 newBouncePos = new Vector3(bounceInfo.OriginPos.x+xDelta,bounceInfo.OriginPos.y,bounceInfo.OriginPos.z+yDelta);
 		Vector2 velocity = new Vector2 ( xSpeed, ySpeed );
 
 		bounceInfo.BounceNumber++;

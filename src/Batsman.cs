@@ -126,7 +126,7 @@ public class Batsman : MonoBehaviour
 		stateStroke = new State(StateStroke_Enter, StateStroke_Update, null);
 		stateWaitingForStrokeInput = new State(null, StateWaitingForStroke_Update, null);
 		stateIdle = new State(null, null, null);
-		stateIdleWithCollision = new State(null, StateIdleWithCollision_Update, null);
+		stateIdleWithCollision = new State(StateIdleWithCollision_Enter, StateIdleWithCollision_Update, null);
 		stateMachine = new StateMachine();
 
 		BatsmanAnimationEvents.IdleEnterEvent += BatsmanAnimationEvents_IdleEnterEvent;
@@ -445,6 +445,7 @@ public class Batsman : MonoBehaviour
 		if(BatsmanAnimationEvents != null)
 		{
 			BatsmanAnimationEvents.IdleEnterEvent -= BatsmanAnimationEvents_IdleEnterEvent;
+			BatsmanAnimationEvents.FootStepEvent -= BatsmanAnimationEvents_FootStepEvent;
 		}
 
 		if(sceneGameplay != null)

@@ -32,9 +32,8 @@ public class FPSCounter : MonoBehaviour
     {
         timeleft -= Time.deltaTime;
         // Adds the instantaneous rate for this frame, scaled by timeScale, so slow motion lowers
-        // the reading and a paused game adds zero. A frame with zero deltaTime would make this
-        // infinite.
-        accum += Time.timeScale / Time.deltaTime;
+        // the reading and a paused game, whose deltaTime is zero, adds zero.
+        accum += Time.deltaTime > 0f ? Time.timeScale / Time.deltaTime : 0f;
         ++frames;
 
         if (timeleft <= 0.0)

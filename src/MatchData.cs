@@ -506,7 +506,7 @@ public class MatchData
             // runs per remaining ball could reach that.
             runsDifferential = TeamBattingSecond.SuperOver.Score - TeamBattingFirst.SuperOver.Score + 1;
 
-            return runsDifferential < ballsOfTeamInFieldRemaining * 6;
+            return runsDifferential <= ballsOfTeamInFieldRemaining * 6;
          }
       }
       else {
@@ -516,7 +516,7 @@ public class MatchData
             var ballsRemaining = MaxOversChosen * 6 - TeamBattingFirst.ValidBallsDelivered;
             runsDifferential = TeamBattingFirst.Score - TeamBattingSecond.Score + 1;
 
-            return runsDifferential < ballsRemaining * 6;
+            return runsDifferential <= ballsRemaining * 6;
          }
       }
 

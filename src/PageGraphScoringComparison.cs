@@ -97,8 +97,9 @@ public class PageGraphScoringComparison : MonoBehaviour
             {
                 if (score > 0)
                 {
-                    RowGraphBattingScoringComparison.Difference.text = string.Format("{0} Won by {1} Runs",
-                        PlayerDatabase.TeamNames[battingTeam.TeamIndex], score);
+                    // The chasing side wins by the wickets it has in hand.
+                    RowGraphBattingScoringComparison.Difference.text = string.Format("{0} Won by {1} Wickets",
+                        PlayerDatabase.TeamNames[battingTeam.TeamIndex], 10 - battingTeam.Wickets);
                 }
                 else if (score < 0)
                 {

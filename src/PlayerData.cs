@@ -58,8 +58,8 @@ public class PlayerData
    /// <summary>
    /// Out or dismissed for zero from exactly one legal ball faced.
    /// </summary>
-   [JsonIgnore] public bool GoldenDuck => (Score == 0 && BallsFaced == 1);
-   [JsonIgnore] public bool GoldenDuckSuperOver => (ScoreSuperOver == 0 && BallsFacedSuperOver == 1);
+   [JsonIgnore] public bool GoldenDuck => (IsOut() && Score == 0 && BallsFaced == 1);
+   [JsonIgnore] public bool GoldenDuckSuperOver => (OutInSuperOver && ScoreSuperOver == 0 && BallsFacedSuperOver == 1);
 
 #endregion
 

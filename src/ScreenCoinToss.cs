@@ -57,9 +57,8 @@ public class ScreenCoinToss : Screen
                                          new UpdateState(StateSelectBatOrBowl_Update),
                                          new ExitState(StateSelectBatOrBowl_Exit));
 
-        // The machine starts in the bat-or-bowl state, so the heads-or-tails and flipping states
-        // run only if something changes state to them.
-        stateMachine = new StateMachine(stateSelectBatOrBowl);
+        // The machine starts by waiting for the player's heads or tails call.
+        stateMachine = new StateMachine(stateSelectHeadsOrTails);
     }
 
 	public void Update ()
@@ -153,9 +152,9 @@ public class ScreenCoinToss : Screen
                 // The profile is fetched here but not used in this branch.
                 ProfileManager profilemanager = ProfileManager.Instance;
                 Profile profile = profilemanager.Profile;
-                // The final face is always the opposite of the player's call, and the machine
-                // always moves to the AI-won state.
-                if(coinSelection != CoinSelection.Heads)
+                // The final face is random, and the player wins when it matches the call.
+                heads = Random.Range(0, 2) == 0;
+                if(heads)
                 {
                     Coin.text = "Heads";
                 }
@@ -163,7 +162,7 @@ public class ScreenCoinToss : Screen
                 {
                     Coin.text = "Tails";
                 }
-                stateMachine.ChangeState(stateAIWon, true);
+                stateMachine.ChangeState((coinSelection == CoinSelection.Heads) == heads ? stateHumanWon : stateAIWon, true);
             }
             else
             {

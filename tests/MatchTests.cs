@@ -161,6 +161,76 @@ public class MatchTests
     }
 
     [Fact]
+    public void OnlyABatsmanOutToHisFirstBallIsAGoldenDuckInTheInningsAndTheSuperOver()
+    {
+        TestGame.Start();
+        MatchData matchData = ProfileManager.Instance.Profile.MatchData = NewMatch();
+        TeamData first = matchData.Teams[0], second = matchData.Teams[1];
+
+        // A dot ball: the opener has faced one ball for nothing and is still in.
+        Bowl(matchData, DeliveryType.Normal);
+        Assert.False(first.Players[0].GoldenDuck);
+        Bowl(matchData, DeliveryType.Bowled);
+        Bowl(matchData, DeliveryType.Bowled);
+        Assert.False(first.Players[0].GoldenDuck);
+        Assert.True(first.Players[2].GoldenDuck);
+        for (int ball = 3; ball < 12; ball++)
+        {
+            Bowl(matchData, DeliveryType.Normal, 1);
+        }
+        NextInnings(matchData);
+        for (int ball = 0; ball < 12; ball++)
+        {
+            Bowl(matchData, DeliveryType.Normal, ball < 9 ? 1 : 0);
+        }
+        Assert.Equal(first.Score, second.Score);
+
+        matchData.ResetForSuperOver();
+        StartInnings(matchData);
+        Bowl(matchData, DeliveryType.Normal);
+        Assert.False(second.Players[0].GoldenDuckSuperOver);
+        Bowl(matchData, DeliveryType.Caught, 0, 3);
+        Assert.False(second.Players[0].GoldenDuckSuperOver);
+        Bowl(matchData, DeliveryType.LBW);
+        Assert.True(second.Players[2].GoldenDuckSuperOver);
+    }
+
+    /// <summary>The coin toss screen, loaded as the scenes load their screens, shown, its own Update run by frames.</summary>
+    private static ScreenCoinToss ShowCoinToss(string name)
+    {
+        ScreenCoinToss toss = null;
+        ScreenManager.Instance.LoadScreen(typeof(ScreenCoinToss), name, screen => toss = (ScreenCoinToss)screen);
+        TestGame.RunUntil(() => toss != null, 5f);
+        toss.Enable();
+        TestGame.Run(0.5f);
+        return toss;
+    }
+
+    [Fact]
+    public void CoinTossTakesTheCallFlipsAndEitherSideCanWinItBeforeBatOrBowl()
+    {
+        TestGame.Start();
+        var winners = new HashSet<string>();
+        for (int toss = 0; toss < 40 && winners.Count < 2; toss++)
+        {
+            ScreenCoinToss screen = ShowCoinToss("ScreenCoinToss" + toss);
+            Assert.Equal((1f, 0f), (screen.ButtonGroupCoin.alpha, screen.ButtonGroupBatBowl.alpha));
+            screen.ButtonHeads_OnClick();
+            TestGame.Run(0.5f);
+            Assert.True(screen.Coin.enabled);
+            Assert.Equal(0f, screen.ButtonGroupCoin.alpha);
+
+            // The flip slows to a stop; the player wins when the coin lands on the call.
+            TestGame.RunUntil(() => screen.Winner.enabled, 5f);
+            Assert.Equal(screen.Coin.text == "Heads" ? "You won" : "AI won", screen.Winner.text);
+            winners.Add(screen.Winner.text);
+            TestGame.Run(1f);
+            Assert.Equal((false, 1f), (screen.Winner.enabled, screen.ButtonGroupBatBowl.alpha));
+        }
+        Assert.Equal(2, winners.Count);
+    }
+
+    [Fact]
     public void TournamentGamesGoOnTheLadderOthersAreSimulatedThroughTheFinalsToTheEnd()
     {
         TestGame.Start();
