@@ -15,6 +15,6 @@ public static class FloatExtensions
 
         value = min + (min - value);
         float val = min + (value - min) % range;
-        return (max - val) % range;
+        return min + (max - val) % range;
     }
 }

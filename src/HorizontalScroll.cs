@@ -15,6 +15,10 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     /// click into a drag.
     /// </summary>
     private const float ClickThreshold = 0.1f;
+    /// <summary>
+    /// Density taken for a screen that reports a dpi of 0 (unknown), so the threshold still works.
+    /// </summary>
+    private const float DefaultDpi = 160f;
     private const float SwitchPageDuration = 0.15f;
 
     public bool Vertical;
@@ -117,15 +121,18 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
         HighlightedPage = pages[activePageIndices[0]];
 
-        // startingPage counts active pages and must be less than their number, or the index below
-        // is out of range.
+        // startingPage counts active pages and must be less than their number, or the Content is
+        // moved past the last page.
         if (startingPage != 0)
         {
-            scrollPositionX = pageWidth * startingPage;
+            MoveTo(pageWidth * startingPage, true);
             UpdateHighlightedPage();
         }
-
-        OnHighlightPage?.Invoke(pages[activePageIndices[startingPage]]);
+        else
+        {
+            // A non-zero starting page gets the event from UpdateHighlightedPage above.
+            OnHighlightPage?.Invoke(pages[activePageIndices[startingPage]]);
+        }
     }
 
     /// <summary>
@@ -241,8 +248,8 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             if (AllowClick)
             {
                 // Converting to inches keeps the click threshold the same across screen densities;
-                // a dpi of 0 would break this division.
-                Vector2 physicalMousePosition = mousePosition / UnityEngine.Screen.dpi;
+                // a dpi of 0 is taken as DefaultDpi so the division stays finite.
+                Vector2 physicalMousePosition = mousePosition / (UnityEngine.Screen.dpi > 0f ? UnityEngine.Screen.dpi : DefaultDpi);
                 float physicalDistanceBetweenMousePositions = Vector2.Distance(initialPhysicalMousePosition, physicalMousePosition);
                 if (physicalDistanceBetweenMousePositions >= ClickThreshold)
                 {
@@ -324,8 +331,8 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     public void MoveTo(ScrollPage page, bool instant = false)
     {
-        // Uses the page's local x even when Vertical.
-        float scrollPosition = page.transform.localPosition.x;
+        // Uses the page's local x, or when Vertical its local y negated, as the Content sits at +y.
+        float scrollPosition = Vertical ? -page.transform.localPosition.y : page.transform.localPosition.x;
         MoveTo(scrollPosition, instant);
     }
 
@@ -427,7 +434,7 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         }
 
         Vector2 mousePosition = Input.mousePosition;
-        initialPhysicalMousePosition = mousePosition / UnityEngine.Screen.dpi;
+        initialPhysicalMousePosition = mousePosition / (UnityEngine.Screen.dpi > 0f ? UnityEngine.Screen.dpi : DefaultDpi);
 
         Vector2 initialScrollPosition = GetScrollPosition(mousePosition);
         initialScrollMousePosition = initialScrollPosition;

@@ -16,6 +16,6 @@ public static class IntExtensions
 
         value = min + (min - value);
         int val = min + (value - min) % range;
-        return (max - val) % range;
+        return min + (max - val) % range;
     }
 }

@@ -35,7 +35,7 @@ public class NetworkManager : MonoBehaviour
         var header = new Dictionary<string, string>()
         {
             { "Content-Type", "application/json" },
-            { "Content-Length", data.Length.ToString()}
+            { "Content-Length", encoding.GetByteCount(data).ToString()}
         };
 
         WWW www = new WWW(url, encoding.GetBytes(data), header);
@@ -58,10 +58,12 @@ public class NetworkManager : MonoBehaviour
         // handle error
         if (www.error != null && www.error != string.Empty)
         {
+            www.Dispose();
             yield break;
         }
 
         string response = www.text;
+        www.Dispose();
 
         if (callback != null) callback(response);
     }

@@ -31,6 +31,7 @@ public class Scene : MonoBehaviour
 
 		yield return null;
 
+		LoadJobsComplete();
 		IsLoaded = true;
 	}
 

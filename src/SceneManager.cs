@@ -136,6 +136,7 @@ public class SceneManager : MonoBehaviour
 		{
 			// With no scene yet, the screen snaps to black at once instead of fading.
 			screenManager.FadeDown(0f);
+			fadeDownCallback?.Invoke();
 		}
 	}
 

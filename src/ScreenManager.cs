@@ -33,6 +33,10 @@ public class ScreenManager : MonoBehaviour
 	/// unloaded.
 	/// </summary>
 	private Dictionary<int, Screen> screens;
+	/// <summary>
+	/// Names whose prefab is still loading, so a second request for one is a duplicate too.
+	/// </summary>
+	private HashSet<int> loadingScreens = new HashSet<int>();
 
 	private Coroutine pointerPressedCoroutine;
 
@@ -92,11 +96,11 @@ public class ScreenManager : MonoBehaviour
 
 	private IEnumerator LoadScreenCoroutine(Type screenType, string screenName, Action<Screen> screenLoaded)
 	{
-		// The duplicate check runs before the asynchronous load, but the entry is only added in
-		// CreateScreen, so two overlapping requests for one name can both get past it.
+		// The duplicate check runs before the asynchronous load; a name still loading counts as
+		// already there, so two overlapping requests for one name cannot both get past it.
 		int screenNameHash = screenName.ToHash(true);
 		
-		if (screens.ContainsKey(screenNameHash))
+		if (screens.ContainsKey(screenNameHash) || !loadingScreens.Add(screenNameHash))
 		{
 			Debug.Log($"Screen with name {screenName} already exists.");
 			yield break;
@@ -109,6 +113,7 @@ public class ScreenManager : MonoBehaviour
 		yield return loadRequest;
 
 		Screen screen = CreateScreen(screenName, screenNameHash, loadRequest.asset as GameObject);
+		loadingScreens.Remove(screenNameHash);
 		while (!screen.IsLoaded)
 		{
 			yield return null;

@@ -71,10 +71,11 @@ public class ScreenOptions : Screen {
 			screenNavBar.ShowBackButton();
 		}
 
-		// The favourite team group is only disabled here and never re-enabled, so a later
-		// Enable(true) leaves it hidden.
+		// The favourite team group is shown or hidden on each Enable, as asked.
 		if (showFavouriteTeam == false) {
 			DisableGroup(FavouriteTeamCanvasGroup);
+		} else {
+			EnableGroup(FavouriteTeamCanvasGroup);
 		}
 
 		musicEnabled = ProfileManager.Instance.Profile.MusicEnabled;

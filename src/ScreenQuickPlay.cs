@@ -281,6 +281,7 @@ public class ScreenQuickPlay : Screen
 
     private void ResetScreen()
     {
+        ResetChooseLeague(true);
         ResetChoosePlayerTeam(true);
         ResetChooseAITeam(true);
         ResetChooseBatBowl(true);

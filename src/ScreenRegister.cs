@@ -31,12 +31,14 @@ public class ScreenRegister : Screen {
 		uicc.ScreenNavBar.ShowBackButton();
         uicc.ScreenNavBar.HideHomeButton();
 
-        // A new listener is added on each Enable, so the handlers pile up when the screen is shown
-        // again.
+        // The listeners added on an earlier Enable are removed first, so the handlers do not pile up
+        // when the screen is shown again.
+        FavouriteClub.onValueChanged.RemoveAllListeners();
         FavouriteClub.onValueChanged.AddListener(delegate {
             FavouriteClubValueChangedHandler(FavouriteClub);
         });
 
+        GenderInfo.onValueChanged.RemoveAllListeners();
         GenderInfo.onValueChanged.AddListener(delegate {
             GenderInfoValueChangedHandler(GenderInfo);
         });
@@ -108,7 +110,7 @@ public class ScreenRegister : Screen {
                 break;
             case ValidationType.Age:
                 if (field == string.Empty) isValid = false;
-                else if (System.Convert.ToInt32(field) > 120) isValid = false;
+                else if (!int.TryParse(field, out int age) || age > 120) isValid = false;
                 break;
             case ValidationType.Email:
                 if (!emailIsValid(field)) isValid = false;

@@ -137,10 +137,14 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void SelectTeam(int selectedTeamIndex)
     {
-        // Picking the home team is ignored. Each new pick darkens that tile again, and earlier
-        // picks stay darkened.
+        // Picking the home team is ignored. An earlier pick's tile gets its own colour back before
+        // the new pick's tile is darkened.
         if(selectedTeamIndex != matchOptions.HomeTeamIndex)
         {
+            if (HighlightAI.gameObject.activeSelf)
+            {
+                TeamBackgrounds[matchOptions.AwayTeamIndex].color = TeamColours[matchOptions.AwayTeamIndex];
+            }
             matchOptions.AwayTeamIndex = selectedTeamIndex;
             
             HighlightAI.color = TeamColours[matchOptions.AwayTeamIndex];

@@ -86,7 +86,7 @@ public class TransitionManager : MonoBehaviour
 	{
 		if (delay > 0f)
 		{
-			yield return new WaitForSeconds(delay);
+			yield return unscaledTime ? new WaitForSecondsRealtime(delay) : (object)new WaitForSeconds(delay);
 		}
 
 		int playIndex = 0;

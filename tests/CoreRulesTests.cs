@@ -43,4 +43,51 @@ public class CoreRulesTests
         Assert.Equal(2, callbacks);
         Assert.Empty(jobs);
     }
+
+    [Fact]
+    public void AnUnscaledTransitionWithADelayStillRunsWhileTimeIsStopped()
+    {
+        TestGame.Setup();
+        new GameObject("TransitionManager").AddComponent<TransitionManager>();
+        Time.timeScale = 0f;
+        float value = 0f;
+
+        TransitionManager.StartTransitionUnscaled(v => value = (float)v, new object[] { 0f, 1f }, 0.2f, TransitionManager.TransitionLinear, 1, 0.5f);
+        TestGame.Run(1f);
+
+        Assert.Equal(1f, value);
+    }
+
+    private class SceneWithPostLoadWork : Scene
+    {
+        public bool Ready;
+        public bool PostLoadWorkDone;
+
+        protected override void Load()
+        {
+            LoadJobs.Add(new Job(() => Ready));
+        }
+
+        protected override void LoadJobsComplete()
+        {
+            PostLoadWorkDone = true;
+        }
+    }
+
+    [Fact]
+    public void ASceneRunsItsPostLoadWorkOnceItsLoadJobsAreDoneBeforeItIsLoaded()
+    {
+        TestGame.Setup();
+        new GameObject("SceneManager").AddComponent<SceneManager>();
+        var scene = new GameObject("Scene").AddComponent<SceneWithPostLoadWork>();
+
+        scene.SceneAwake();
+        TestGame.Run(0.2f);
+        Assert.False(scene.PostLoadWorkDone);
+        scene.Ready = true;
+        TestGame.Run(0.2f);
+
+        Assert.True(scene.PostLoadWorkDone);
+        Assert.True(scene.IsLoaded);
+    }
 }

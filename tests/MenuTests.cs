@@ -94,6 +94,19 @@ public class MenuTests
     }
 
     [Fact]
+    public void OptionsOpenedWithoutTheFavouriteClubShowItWhenNextOpenedWithIt()
+    {
+        StartWithHeat();
+        ScreenOptions options = Screen<ScreenOptions>();
+        options.Enable(false);
+        Assert.Equal(0f, options.FavouriteTeamCanvasGroup.alpha);
+
+        options.Enable(true);
+        Assert.Equal(1f, options.FavouriteTeamCanvasGroup.alpha);
+        Assert.True(options.FavouriteTeamCanvasGroup.interactable);
+    }
+
+    [Fact]
     public void OptionsSwitchMusicAndEffectsSavedWithTheMixerVolumesAndShowCredits()
     {
         StartWithHeat();
@@ -144,6 +157,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void AnotherOpponentTappedGivesTheFirstTileItsColourBackAndDarkensOnlyTheLast()
+    {
+        StartWithHeat();
+        Tap(Screen<ScreenTitle>().ButtonQuickPlay_OnClick);
+        ScreenTeamSelectQuickPlay teams = Screen<ScreenTeamSelectQuickPlay>();
+
+        teams.ButtonThunder_OnClick();
+        teams.ButtonStars_OnClick();
+        teams.ButtonStars_OnClick();
+
+        Assert.Equal(PlayerDatabase.TeamColors[7], teams.ImageBackgroundThunder.color);
+        Assert.Equal(PlayerDatabase.TeamColors[4] * 0.87f, teams.ImageBackgroundStars.color);
+        Assert.Equal(4, ProfileManager.Instance.Profile.MatchOptions.AwayTeamIndex);
+    }
+
+    [Fact]
     public void ChoosingYourOwnClubAsOpponentIsIgnoredAndTheNextClubIsPlayed()
     {
         StartWithHeat();
@@ -172,6 +201,26 @@ public class MenuTests
         Assert.Equal("3/40", options.TextBestBowlingFigures.text);
         options.ButtonOvers10_OnClick();
         Assert.Equal("--/--", options.TextBestBowlingFigures.text);
+    }
+
+    [Fact]
+    public void TheRegisterFormMarksAnAgeThatIsNoNumberRedAndSendsNothing()
+    {
+        StartWithHeat();
+        Tap(Screen<ScreenTitle>().ButtonRegister_OnClick);
+        ScreenRegister form = Screen<ScreenRegister>();
+        form.FirstName.text = "Ann";
+        form.LastName.text = "Lee";
+        form.EmailAddress.text = "ann@example.com";
+        form.Age.text = "thirty";
+        form.Terms.isOn = true;
+
+        form.ButtonConfirm_OnClick();
+
+        Assert.Equal("Please correct errors in the red fields of the form.", form.ErrorPanelText.text);
+        Assert.True(form.ErrorPanel.activeSelf);
+        Assert.Equal(new Color(1f, 0.5f, 0.5f), form.Age.GetComponent<UnityEngine.UI.Image>().color);
+        Assert.Null(ProfileManager.Instance.Profile.UnsentRegisterMessage);
     }
 
     [Fact]
