@@ -45,6 +45,13 @@ public class CoreRulesTests
     }
 
     [Fact]
+    public void WrapBringsAValueBelowANonZeroMinIntoTheRange()
+    {
+        Assert.Equal((4, 3, 2), ((-1).Wrap(0, 5), 0.Wrap(1, 4), (-1).Wrap(1, 4)));
+        Assert.Equal((4.5f, 3.5f), ((-0.5f).Wrap(0f, 5f), 0.5f.Wrap(1f, 4f)));
+    }
+
+    [Fact]
     public void AnUnscaledTransitionWithADelayStillRunsWhileTimeIsStopped()
     {
         TestGame.Setup();
