@@ -163,8 +163,8 @@ public class LoadingScreen : MonoBehaviour
 				IconCanvasGroup.alpha = (float)t;
 			}, new object[] { 1.0f, 0.0f }, 0.25f, TransitionManager.TransitionSmooth, 1, 0.0f, () =>
 			{
-				ContinueCanvasGroup.interactable = false;
-				ContinueCanvasGroup.blocksRaycasts = false;
+				IconCanvasGroup.interactable = false;
+				IconCanvasGroup.blocksRaycasts = false;
 			});
 
 			TransitionManager.StartTransition((t) =>

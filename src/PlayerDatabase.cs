@@ -312,12 +312,20 @@ public class PlayerDatabase : MonoBehaviour
 		{
 			string[] properties = SplitCSVLine(lines[i]);
 		
+			// A line with no fields, such as the empty one after a final newline, holds no player.
+			if (properties.Length == 0)
+				continue;
+
 			int teamIndex;
 
 			if (TeamNameToTeamIndex.ContainsKey(properties[(int)Column.Team]))
 				teamIndex = TeamNameToTeamIndex[ properties[(int)Column.Team] ];
 			else
 				teamIndex = -1;
+
+			// An unknown team, or "TBD" (-1), has no slot in the teams or ratings, so the row is skipped.
+			if (teamIndex < 0)
+				continue;
 
 			var player = new Team.Player();
 

@@ -42,6 +42,8 @@ public class ScreenTournament : Screen
 		this.Title.color = new Color( 1f, 1f, 1f, 0f );
 
 		this.atlasTeamLogos = AtlasManager.Instance.Atlases[ "AtlasTeamLogos".ToHash( true ) ];
+
+		this.CreateSchedulePages();
 	}
 	
 	//--------------------------------------------------------------------------------------------------------------

@@ -160,6 +160,11 @@ public class ScreenTournamentFixture : Screen
 		{
 			num = tournamentData.CurrentMatch;
 		}
+		// There is one row per scheduled match, so no more results than that are shown.
+		if (num > matchBase.Length)
+		{
+			num = matchBase.Length;
+		}
 		content.sizeDelta = Vector2.up * (float)num * 160f;
 		int num2 = 0;
 		// Rows are filled in match order and stacked downwards 160 pixels apart from the top of
@@ -216,6 +221,12 @@ public class ScreenTournamentFixture : Screen
 			num = tournamentData.CurrentMatch;
 		}
 		num2 = matchBase.Length - num;
+		// Clamped at zero, as in CreateRowsFixture, in case the current match is past the end of
+		// the schedule.
+		if (num2 < 0)
+		{
+			num2 = 0;
+		}
 		content.sizeDelta = Vector2.up * (float)num2 * 160f;
 		// Fixture row i shows match i plus the number played, so the first row is always the next
 		// match to play.
@@ -237,6 +248,11 @@ public class ScreenTournamentFixture : Screen
 					row.LogoB.sprite = this.atlasTeamLogos.GetSprite(PlayerDatabase.TeamLogoHashesFixture[index]);
 					row.LogoA.enabled = true;
 					row.LogoB.enabled = true;
+				}
+				else
+				{
+					row.LogoA.enabled = false;
+					row.LogoB.enabled = false;
 				}
 				row.TextV.text = "V";
 				// A venue of "TBD" shows the match name under the date instead of the venue.

@@ -475,7 +475,7 @@ public class TournamentData
                     var runsPerOverMax = runsPerOverT20s * maxOvers;
 
                     var chanceResult = UnityEngine.Random.Range(0f, 100f) / 100.0f;
-                    bool bWins = chanceResult > winPercentageBNormalised;
+                    bool bWins = chanceResult < winPercentageBNormalised;
 
                     resultA.Score = (int)(UnityEngine.Random.Range(runsPerOverMin, runsPerOverMax) * teamBattingA);
                     resultA.Wickets = (int)(UnityEngine.Random.Range(2, 9) * teamBowlingB);
@@ -497,7 +497,7 @@ public class TournamentData
                         {
                             resultB.Score = resultA.Score - 1;
                         }
-                        resultB.Wickets = UnityEngine.Random.Range(6, 10);
+                        resultB.Wickets = UnityEngine.Random.Range(6, 11);
                         if (resultB.Wickets == 10)
                         {
                             resultB.Balls = UnityEngine.Random.Range((int)(maxOvers * 0.75f), maxOvers - 1) * 6;
@@ -583,10 +583,10 @@ public class TournamentData
             match.Time = Base[maxMatches + (int)finalIndex].Time;
             match.Venue = Base[maxMatches + (int)finalIndex].Venue;
 
-            // Assumes the last two results are semi 0 then semi 1, each with the higher-placed
+            // The results after the league are semi 0 then semi 1, each with the higher-placed
             // side at home.
-            match.HomeTeamIndex = Results[Results.Count - 2].HomeTeamWon ? Ladder[0].TeamIndex : Ladder[3].TeamIndex;
-            match.AwayTeamIndex = Results[Results.Count - 1].HomeTeamWon ? Ladder[1].TeamIndex : Ladder[2].TeamIndex;
+            match.HomeTeamIndex = Results[maxMatches].HomeTeamWon ? Ladder[0].TeamIndex : Ladder[3].TeamIndex;
+            match.AwayTeamIndex = Results[maxMatches + 1].HomeTeamWon ? Ladder[1].TeamIndex : Ladder[2].TeamIndex;
 
             return match;
         }
@@ -598,9 +598,9 @@ public class TournamentData
     {
         int maxMatches = TournamentDatabase.GetMaxMatches(gender);
 
-        if (CurrentMatch == maxMatches + 2)
+        if (CurrentMatch > maxMatches + 2)
         {
-            return Results[CurrentMatch];
+            return Results[maxMatches + 2];
         }
 
         return null;

@@ -146,8 +146,8 @@ public class TournamentDatabase : MonoBehaviour
 
     private void ReadCSV(string csvText)
     {
-        // Split only on \n, because the regex drops \r. Every line after the header must be a full
-        // row, since the fields are indexed without a length check.
+        // Split only on \n, because the regex drops \r. Every line after the header that has fields
+        // must be a full row, since the fields are indexed without a length check.
         string[] lines = csvText.Split('\n');
 
         int length = lines.Length;
@@ -155,6 +155,12 @@ public class TournamentDatabase : MonoBehaviour
         for (int i = 1; i < length; ++i)
         {
             string[] values = SplitCSVLine(lines[i]);
+
+            // A line with no fields, such as the empty one after a final newline, holds no fixture.
+            if (values.Length == 0)
+            {
+                continue;
+            }
 
             // Any league name other than "IXVITO" goes to the second table.
             var genderNum = values[(int)Column.League] == "IXVITO" ? 0 : 1;
