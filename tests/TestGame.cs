@@ -30,16 +30,16 @@ public static class TestGame
         return Path.Combine(Path.GetTempPath(), "cricket-tests", Guid.NewGuid().ToString("N"));
     }
 
-    /// <summary>A fresh world with the resources and this save folder, without starting the game.</summary>
-    public static void Setup(string saveFolder = null)
+    /// <summary>A fresh world with the resources (the shipped ones by default) and this save folder, without starting the game.</summary>
+    public static void Setup(string saveFolder = null, string resources = null)
     {
-        EngineHost.Setup(ResourcesPath, saveFolder ?? NewSaveFolder());
+        EngineHost.Setup(resources ?? ResourcesPath, saveFolder ?? NewSaveFolder());
     }
 
     /// <summary>Creates the start object carrying GameManager and runs until the menu scene is showing.</summary>
-    public static void Start(string saveFolder = null)
+    public static void Start(string saveFolder = null, string resources = null)
     {
-        Setup(saveFolder);
+        Setup(saveFolder, resources);
         new GameObject("GameManager").AddComponent<GameManager>();
         RunUntil(() => SceneManager.Instance && SceneManager.Instance.CurrentScene && SceneManager.Instance.CurrentScene.IsInitialised
             && ScreenManager.Instance.CurrentFadeState == ScreenManager.FadeState.Up, 30f);

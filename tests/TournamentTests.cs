@@ -28,7 +28,7 @@ public class TournamentTests
         return copy;
     }
 
-    /// <summary>Starts the game as TestGame.Start does, with the Resources of that folder; returns what it printed.</summary>
+    /// <summary>Starts the game with the Resources of that folder; returns what it printed.</summary>
     private static string StartWith(string resources)
     {
         TextWriter console = Console.Out;
@@ -36,10 +36,7 @@ public class TournamentTests
         Console.SetOut(printed);
         try
         {
-            EngineHost.Setup(resources, TestGame.NewSaveFolder());
-            new GameObject("GameManager").AddComponent<GameManager>();
-            TestGame.RunUntil(() => SceneManager.Instance && SceneManager.Instance.CurrentScene && SceneManager.Instance.CurrentScene.IsInitialised
-                && ScreenManager.Instance.CurrentFadeState == ScreenManager.FadeState.Up, 30f);
+            TestGame.Start(null, resources);
         }
         finally
         {
