@@ -204,26 +204,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void TheRegisterFormMarksAnAgeThatIsNoNumberRedAndSendsNothing()
-    {
-        StartWithHeat();
-        Tap(Screen<ScreenTitle>().ButtonRegister_OnClick);
-        ScreenRegister form = Screen<ScreenRegister>();
-        form.FirstName.text = "Ann";
-        form.LastName.text = "Lee";
-        form.EmailAddress.text = "ann@example.com";
-        form.Age.text = "thirty";
-        form.Terms.isOn = true;
-
-        form.ButtonConfirm_OnClick();
-
-        Assert.Equal("Please correct errors in the red fields of the form.", form.ErrorPanelText.text);
-        Assert.True(form.ErrorPanel.activeSelf);
-        Assert.Equal(new Color(1f, 0.5f, 0.5f), form.Age.GetComponent<UnityEngine.UI.Image>().color);
-        Assert.Null(ProfileManager.Instance.Profile.UnsentRegisterMessage);
-    }
-
-    [Fact]
     public void ASavedQuickMatchShowsOnTheTitleAndIsDeletedOnlyAfterConfirming()
     {
         StartWithSaved(profile => profile.MatchData = SavedQuickMatch());

@@ -69,6 +69,12 @@ public class ServerTests : IDisposable
         Assert.Null(profile.UnsentRegisterMessage);
 
         form.EmailAddress.text = "ann@example.com";
+        form.Age.text = "thirty";
+        form.ButtonConfirm_OnClick();
+        Assert.Equal(new UnityEngine.Color(1f, 0.5f, 0.5f), form.Age.GetComponent<UnityEngine.UI.Image>().color);
+        Assert.Null(profile.UnsentRegisterMessage);
+
+        form.Age.text = "30";
         form.GenderInfo.value = 1;
         form.ButtonConfirm_OnClick();
         ScreenCodes codes = TestGame.Find<ScreenCodes>();
