@@ -55,8 +55,7 @@ public class Job
                     continue;
                 }
 
-                bool isFinished = job.IsFinished();
-                if (isFinished)
+                if (job.IsFinished())
                 {
                     jobs[i] = null;
                     completeCount += 1;
