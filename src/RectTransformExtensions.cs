@@ -14,8 +14,7 @@ public static class RectTransformExtensions
         Vector2 max = Vector2.Max(Vector2.Max(Vector2.Max(corners[0], corners[1]), corners[2]), corners[3]);
         Vector2 min = Vector2.Min(Vector2.Min(Vector2.Min(corners[0], corners[1]), corners[2]), corners[3]);
         Vector2 size = new Vector2(max.x - min.x, max.y - min.y);
-        Rect rect = new Rect(position, size);
-        return rect;
+        return new Rect(position, size);
     }
 
     /// <summary>
@@ -29,7 +28,6 @@ public static class RectTransformExtensions
         Vector2 max = Vector2.Max(Vector2.Max(Vector2.Max(corners[0], corners[1]), corners[2]), corners[3]);
         Vector2 min = Vector2.Min(Vector2.Min(Vector2.Min(corners[0], corners[1]), corners[2]), corners[3]);
         Vector2 size = new Vector2(max.x - min.x, max.y - min.y);
-        Rect rect = new Rect(position, size);
-        return rect;
+        return new Rect(position, size);
     }
 }
