@@ -43,19 +43,19 @@ public class AudioManager : MonoBehaviour
 		// released.
 		AudioSources = new AudioSourcePool(audioSourceCount);
 
-		GameObject o = new GameObject("AudioSourceParent");
-		Transform t = o.transform;
-		t.SetParent(transform);
+		GameObject parentObject = new GameObject("AudioSourceParent");
+		Transform parentTransform = parentObject.transform;
+		parentTransform.SetParent(transform);
 
-		AudioSourceParent = t;
+		AudioSourceParent = parentTransform;
 
 		for (int i = 0; i < audioSourceCount; ++i)
 		{
 			GameObject audioSourceGameObject = new GameObject("AudioSource");
 			AudioSource audioSource = audioSourceGameObject.AddComponent<AudioSource>();
 
-			Transform t2 = audioSourceGameObject.transform;
-			t2.SetParent(AudioSourceParent);
+			Transform audioSourceTransform = audioSourceGameObject.transform;
+			audioSourceTransform.SetParent(AudioSourceParent);
 
 			AudioSources.Put(audioSource);
 		}
