@@ -100,8 +100,7 @@ public class LoadingScreen : MonoBehaviour
 				}
 				else
 				{
-					// LoadComplete relies on this reset: a BuyTickets request with no fixture
-					// behaves like Normal.
+					// A single game shows its league's logo and the single-header panel.
 					NextMatchLeagueIcon.sprite = atlasLeagueLogos.GetSprite(PlayerDatabase.LeagueLogoHashes[(int)match.Gender]);
 					DisableGroup(NextMatchDoubleHeaderCanvasGroup);
 					EnableGroup(NextMatchSingleHeaderCanvasGroup);
@@ -176,8 +175,8 @@ public class LoadingScreen : MonoBehaviour
 				ContinueCanvasGroup.blocksRaycasts = true;
 			});
 
-			// Pulses green to highlight and back every 2s; the 0 count appears to repeat until
-			// Hide stops it.
+			// Pulses green to highlight and back every 2s; a play count of 0 repeats until Hide
+			// stops it.
 			buttonColorTransition = TransitionManager.StartTransition((color) =>
 			{
 				ContinueButton.color = (Color)color;

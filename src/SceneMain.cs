@@ -62,8 +62,8 @@ public class SceneMain : Scene
 
     private void BallComplete()
     {
-        // Re-enters bowling even when already bowling; the true flag presumably forces Exit and
-        // Enter to run again, so each finished ball starts a fresh delivery.
+        // Re-enters bowling even when already bowling; the true flag (transitionToSelf) makes Exit
+        // and Enter run again, so each finished ball starts a fresh delivery.
         GameState.ChangeState(stateBowling, true);
     }
 
