@@ -69,7 +69,7 @@ public class HomeScreenOption : MonoBehaviour
 			
 			if( inTournament )
 			{
-				if( (Gender)match.Gender == Gender.Male )
+				if( match.Gender == Gender.Male )
 				{
 					this.GameName.text = "BBL TOURNAMENT";
 				}
@@ -98,8 +98,8 @@ public class HomeScreenOption : MonoBehaviour
 			int teamIndex1 = team1.TeamIndex;
 			int teamIndex2 = team2.TeamIndex;
 			
-			int team1ValidBallsReanining = team1.ValidBallsDelivered;
-			int team2ValidBallsReanining = team2.ValidBallsDelivered;
+			int team1ValidBalls = team1.ValidBallsDelivered;
+			int team2ValidBalls = team2.ValidBallsDelivered;
 			
 			int selectedTeamIndex = matchData.HumanTeamIndex;
 			if( matchData.TeamBattingFirstIndex == selectedTeamIndex )
@@ -134,7 +134,7 @@ public class HomeScreenOption : MonoBehaviour
 				this.CurrentTeamAScore.text = string.Format( "{0}/{1}", team1.Wickets, team1.Score );
 				// Team A's overs come from team2's delivered count. For example, 20 valid balls
 				// shows "3.2 OVERS".
-				this.CurrentTeamAOvers.text = string.Format( "{0}.{1} OVERS", team2ValidBallsReanining / 6, team2ValidBallsReanining % 6 );
+				this.CurrentTeamAOvers.text = string.Format( "{0}.{1} OVERS", team2ValidBalls / 6, team2ValidBalls % 6 );
 			}
 			
 			if( matchData.SuperOver )
@@ -168,7 +168,7 @@ public class HomeScreenOption : MonoBehaviour
 			{
 				this.YetToBat2.text = string.Empty;
 				this.CurrentTeamBScore.text = string.Format( "{0}/{1}", team2.Wickets, team2.Score );
-				this.CurrentTeamBOvers.text = string.Format( "{0}.{1} OVERS", team1ValidBallsReanining / 6, team1ValidBallsReanining % 6 );
+				this.CurrentTeamBOvers.text = string.Format( "{0}.{1} OVERS", team1ValidBalls / 6, team1ValidBalls % 6 );
 			}
 			
 			// This block runs after team B's yet-to-bat block, so in a super over its texts are
@@ -219,7 +219,7 @@ public class HomeScreenOption : MonoBehaviour
 			
 			if( inTournament )
 			{
-				if( (Gender)match.Gender == Gender.Male )
+				if( match.Gender == Gender.Male )
 				{
 					this.GameName.text = "BBL TOURNAMENT";
 				}
@@ -230,7 +230,7 @@ public class HomeScreenOption : MonoBehaviour
 			}
 			else
 			{
-				if( (Gender)match.Gender == Gender.Male )
+				if( match.Gender == Gender.Male )
 				{
 					this.GameName.text = "BBL MATCH";
 				}
