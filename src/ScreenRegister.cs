@@ -26,10 +26,10 @@ public class ScreenRegister : Screen {
     public override void Enable() {
         base.Enable();
 
-        var uicc = SceneManager.Instance.CurrentScene as SceneStructure;
-		uicc.ScreenNavBar.Title.text = "REGISTER A BIG BASH 2016 ACCOUNT";
-		uicc.ScreenNavBar.ShowBackButton();
-        uicc.ScreenNavBar.HideHomeButton();
+        var sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
+		sceneStructure.ScreenNavBar.Title.text = "REGISTER A BIG BASH 2016 ACCOUNT";
+		sceneStructure.ScreenNavBar.ShowBackButton();
+        sceneStructure.ScreenNavBar.HideHomeButton();
 
         // The listeners added on an earlier Enable are removed first, so the handlers do not pile up
         // when the screen is shown again.
@@ -117,7 +117,7 @@ public class ScreenRegister : Screen {
                 break;
             case ValidationType.Team:
                 // Dropdown indices 0–7 are accepted as teams and 0–2 as genders.
-                if (System.Convert.ToInt32(field) >= 8) isValid = false;
+                if (System.Convert.ToInt32(field) >= (int)PlayerDatabase.TeamName.Count) isValid = false;
                 break;
             case ValidationType.Gender:
                 if (System.Convert.ToInt32(field) >= 3) isValid = false;
@@ -125,7 +125,7 @@ public class ScreenRegister : Screen {
         }
 
         if (!isValid) {
-            img.color = new Color(1f, 0.5f, 0.5f);
+            img.color = invalidColor;
         } else {
             img.color = Color.white;
         }
