@@ -22,8 +22,8 @@ public class ScreenLeagueSelect : Screen
     public void ButtonBBL_OnClick()
     {
         SceneStructure  sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
-        ProfileManager  interfaceManager = ProfileManager.Instance;
-        Profile         profile = interfaceManager.Profile;
+        ProfileManager  profileManager = ProfileManager.Instance;
+        Profile         profile = profileManager.Profile;
         // Profile fields are set before the event fires, so handlers see the chosen tournament.
         profile.TournamentData.Gender = Gender.Male;
         profile.TournamentData.SelectedTeamIndex = profile.FavouriteTeamIndex;
@@ -37,8 +37,8 @@ public class ScreenLeagueSelect : Screen
     public void ButtonWBBL_OnClick()
     {
         SceneStructure  sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
-        ProfileManager  interfaceManager = ProfileManager.Instance;
-        Profile         profile = interfaceManager.Profile;
+        ProfileManager  profileManager = ProfileManager.Instance;
+        Profile         profile = profileManager.Profile;
         profile.TournamentData.Gender = Gender.Female;
         profile.TournamentData.SelectedTeamIndex = profile.FavouriteTeamIndex;
 
