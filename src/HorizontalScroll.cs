@@ -203,14 +203,14 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                 for (int i = minPageIndex; i < maxPageIndex; i++)
                 {
                     int wrappedPageIndex = i.Wrap(0, activePageIndices.Count);
-                    ScrollPage page2 = pages[activePageIndices[wrappedPageIndex]];
+                    ScrollPage wrappedPage = pages[activePageIndices[wrappedPageIndex]];
                     if (Vertical)
                     {
-                        page2.transform.localPosition = referencePagePosition + (pageWidth * (i - closestPage) + offset) * -Vector3.up;
+                        wrappedPage.transform.localPosition = referencePagePosition + (pageWidth * (i - closestPage) + offset) * -Vector3.up;
                     }
                     else
                     {
-                        page2.transform.localPosition = referencePagePosition + (pageWidth * (i - closestPage) + offset) * Vector3.right;
+                        wrappedPage.transform.localPosition = referencePagePosition + (pageWidth * (i - closestPage) + offset) * Vector3.right;
                     }
                 }
 
@@ -313,8 +313,8 @@ public class HorizontalScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         }
 
         const float friction = 10000f;
-        float displacementDuration = -Mathf.Pow(scrollVelocityX, 2f) / (2f * Mathf.Sign(scrollVelocityX) * -friction);
-        float destination = scrollPositionX + displacementDuration;
+        float displacement = -Mathf.Pow(scrollVelocityX, 2f) / (2f * Mathf.Sign(scrollVelocityX) * -friction);
+        float destination = scrollPositionX + displacement;
         float positionX = destination / pageWidth;
         int pageIndex;
         if (Wrap)
