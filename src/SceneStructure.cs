@@ -173,10 +173,6 @@ public class SceneStructure : Scene
 		// to favourite team select with no way back.
 		if (profile.PlayingTournamentMatch)
 		{
-			TournamentData tournamentData = profile.TournamentData;
-
-			// maxMatches is computed but nothing below reads it.
-			int maxMatches = TournamentDatabase.GetMaxMatches(tournamentData.Gender);
 			screenTournamentHomeState = ScreenTournamentHomeState.ContinueTournament;
 			ScreenTournamentHome_Enable();
 
@@ -293,7 +289,7 @@ public class SceneStructure : Scene
 			profile.MatchOptions.HomeTeamIndex = profile.FavouriteTeamIndex;
 			// The away side is the next team after the home team, wrapping at 8: home 7 gives away
 			// (7 + 1) % 8 = 0. This keeps the two sides different when there are eight teams.
-			profile.MatchOptions.AwayTeamIndex = (profile.MatchOptions.HomeTeamIndex + 1) % 8;
+			profile.MatchOptions.AwayTeamIndex = (profile.MatchOptions.HomeTeamIndex + 1) % (int)PlayerDatabase.TeamName.Count;
 
 			StartCoroutine(SelectQuickPlayCoroutine());
         }
@@ -1272,7 +1268,7 @@ public class SceneStructure : Scene
     }
     #endregion
 
-    #region ScreenTournamentHome 3
+    #region ScreenTournamentLadder
     private void ScreenTournamentHome_SelectedLadder()
     {
         StartCoroutine(ScreenTournamentHome_SelectedLadderCoroutine());
@@ -1578,7 +1574,7 @@ public class SceneStructure : Scene
 
     #endregion
 
-	#region ScreenTournamentHome 4
+	#region ScreenTournamentFixture
 	private void ScreenTournamentHome_SelectedFixture()
 	{
 		StartCoroutine(ScreenTournamentHome_SelectedFixtureCoroutine());
