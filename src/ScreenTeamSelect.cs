@@ -92,7 +92,7 @@ public class ScreenTeamSelect : Screen
 		TeamSelectorA.ScrollSnap.StartingScreen = matchData.Teams[0].TeamIndex;
 		// The starting opponent must differ from the player's team; a duplicate moves to the next
 		// of 8 teams, so team 7 becomes team 0.
-		TeamSelectorB.ScrollSnap.StartingScreen = matchData.Teams[0].TeamIndex == matchData.Teams[1].TeamIndex ? (matchData.Teams[0].TeamIndex + 1) % 8 : matchData.Teams[1].TeamIndex;
+		TeamSelectorB.ScrollSnap.StartingScreen = matchData.Teams[0].TeamIndex == matchData.Teams[1].TeamIndex ? (matchData.Teams[0].TeamIndex + 1) % (int)PlayerDatabase.TeamName.Count : matchData.Teams[1].TeamIndex;
 		TeamSelectorA.ScrollSnap.PageChanged += TeamA_OnPageChanged;
         TeamSelectorB.ScrollSnap.PageChanged += TeamB_OnPageChanged;
         TeamSelectorA.Heading.text = "Player";
@@ -143,11 +143,11 @@ public class ScreenTeamSelect : Screen
     {
         for (int i = 0; i < TeamSelectorB.ScrollSnap.Pages; ++i)
         {
-            GameObject g = TeamSelectorB.ScrollSnap.GetPage(i);
-            if (g != null)
+            GameObject page = TeamSelectorB.ScrollSnap.GetPage(i);
+            if (page != null)
             {
                 // Expects the first child of each page to carry an Image.
-                Image img = g.transform.GetChild(0).GetComponent<Image>();
+                Image img = page.transform.GetChild(0).GetComponent<Image>();
                 if (TeamSelectorA.ScrollSnap.CurrentPage == i)
                 {
                     img.color = Color.gray;
