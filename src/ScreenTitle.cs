@@ -260,7 +260,7 @@ public class ScreenTitle : Screen
 		// default to heat when no favourite team is set
 		if( favouriteTeamIndex == -1 )
 		{
-			favouriteTeamIndex = 1;
+			favouriteTeamIndex = (int)PlayerDatabase.TeamName.Heat;
 		}
 		
 		// The same index drives the colour and the logo, so both always show the same club.
