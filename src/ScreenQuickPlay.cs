@@ -1090,11 +1090,9 @@ public class ScreenQuickPlay : Screen
         MatchData matchData = new MatchData();
         
         matchData.HumanTeamIndex = 0;
-        // Team indices are narrowed to byte, so they assume there are fewer than 256 entries in
-        // PlayerDatabase.TeamLogoHashes.
-        matchData.Teams[0].TeamIndex = (byte)selectedTeamLogo[0].PageIndex;
+        matchData.Teams[0].TeamIndex = selectedTeamLogo[0].PageIndex;
         matchData.Teams[0].Gender = gender;
-        matchData.Teams[1].TeamIndex = (byte)selectedTeamLogo[1].PageIndex;
+        matchData.Teams[1].TeamIndex = selectedTeamLogo[1].PageIndex;
         matchData.Teams[1].Gender = gender;
         // The overs value comes from the same PlayerDatabase.Overs table the pages were created
         // from, indexed by the page's PageIndex.
