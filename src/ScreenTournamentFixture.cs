@@ -15,8 +15,7 @@ public class ScreenTournamentFixture : Screen
 	}
 
 	/// <summary>
-	/// Row height in pixels; the same 160 is written out literally in the sizing and positioning
-	/// below and must stay in step with it.
+	/// Row height in pixels, used both for the content height and for stacking the rows.
 	/// </summary>
 	private const float ItemHeight = 160f;
 
@@ -51,31 +50,31 @@ public class ScreenTournamentFixture : Screen
 		base.Load();
 		// The title starts fully transparent.
 		this.Title.color = new Color(1f, 1f, 1f, 0f);
-		this.atlasTeamLogos = AtlasManager.Instance.Atlases[StringExtensions.ToHash("AtlasTeamLogos", true)];
+		this.atlasTeamLogos = AtlasManager.Instance.Atlases["AtlasTeamLogos".ToHash(true)];
 		this.CreateRows();
 	}
 
 	private TournamentFixtureRow[] CreateRowsResults(Gender gender, RectTransform content, ScrollRect scrollRect, TournamentData tournamentData)
 	{
-		int num;
+		int playedCount;
 		if (!tournamentData.InProgress)
 		{
-			num = 0;
+			playedCount = 0;
 		}
 		else
 		{
-			num = tournamentData.CurrentMatch;
+			playedCount = tournamentData.CurrentMatch;
 		}
 		// Content height is one row per played match, e.g. 5 played matches give 800 pixels;
 		// before a tournament is in progress there are none.
-		content.sizeDelta = Vector2.up * (float)num * 160f;
+		content.sizeDelta = Vector2.up * playedCount * ItemHeight;
 		TournamentDatabase tb = TournamentDatabase.Instance;
 		TournamentDatabase.Match[] matchBase = tb.TournamentBase[(int)gender];
-		num = matchBase.Length;
+		int rowCount = matchBase.Length;
 		// One row per scheduled match is made even though only the played ones are shown, so the
 		// refresh can reuse them without creating new objects.
-		TournamentFixtureRow[] rows = new TournamentFixtureRow[num];
-		for (int i = 0; i < num; i++)
+		TournamentFixtureRow[] rows = new TournamentFixtureRow[rowCount];
+		for (int i = 0; i < rowCount; i++)
 		{
 			GameObject rowObject = UnityEngine.Object.Instantiate<GameObject>(this.TournamentFixtureRowPrefab);
 			TournamentFixtureRow row = rowObject.GetComponent<TournamentFixtureRow>();
@@ -97,26 +96,26 @@ public class ScreenTournamentFixture : Screen
 	{
 		TournamentDatabase tb = TournamentDatabase.Instance;
 		TournamentDatabase.Match[] matchBase = tb.TournamentBase[(int)gender];
-		int num;
+		int playedCount;
 		if (!tournamentData.InProgress)
 		{
-			num = 0;
+			playedCount = 0;
 		}
 		else
 		{
-			num = tournamentData.CurrentMatch;
+			playedCount = tournamentData.CurrentMatch;
 		}
 		// Only unplayed matches get height, clamped at zero in case the current match is past the
 		// end of the schedule.
-		int num2 = matchBase.Length - num;
-		if (num2 < 0)
+		int unplayedCount = matchBase.Length - playedCount;
+		if (unplayedCount < 0)
 		{
-			num2 = 0;
+			unplayedCount = 0;
 		}
-		content.sizeDelta = Vector2.up * (float)num2 * 160f;
-		num2 = matchBase.Length;
-		TournamentFixtureRow[] rows = new TournamentFixtureRow[num2];
-		for (int i = 0; i < num2; i++)
+		content.sizeDelta = Vector2.up * unplayedCount * ItemHeight;
+		int rowCount = matchBase.Length;
+		TournamentFixtureRow[] rows = new TournamentFixtureRow[rowCount];
+		for (int i = 0; i < rowCount; i++)
 		{
 			GameObject rowObject = UnityEngine.Object.Instantiate<GameObject>(this.TournamentFixtureRowPrefab);
 			TournamentFixtureRow row = rowObject.GetComponent<TournamentFixtureRow>();
@@ -148,30 +147,30 @@ public class ScreenTournamentFixture : Screen
 
 	private void RefreshRowsResults(Gender gender, RectTransform content, ScrollRect scrollRect, TournamentData tournamentData, TournamentFixtureRow[] rows)
 	{
-		int num;
+		int shownCount;
 		TournamentDatabase tb = TournamentDatabase.Instance;
 		TournamentDatabase.Match[] matchBase = tb.TournamentBase[(int)gender];
-		float euler = 0f;
+		float rowY = 0f;
 		if (!tournamentData.InProgress)
 		{
-			num = 0;
+			shownCount = 0;
 		}
 		else
 		{
-			num = tournamentData.CurrentMatch;
+			shownCount = tournamentData.CurrentMatch;
 		}
 		// There is one row per scheduled match, so no more results than that are shown.
-		if (num > matchBase.Length)
+		if (shownCount > matchBase.Length)
 		{
-			num = matchBase.Length;
+			shownCount = matchBase.Length;
 		}
-		content.sizeDelta = Vector2.up * (float)num * 160f;
-		int num2 = 0;
-		// Rows are filled in match order and stacked downwards 160 pixels apart from the top of
+		content.sizeDelta = Vector2.up * shownCount * ItemHeight;
+		int rowIndex = 0;
+		// Rows are filled in match order and stacked downwards ItemHeight apart from the top of
 		// the scroll content.
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < shownCount; i++)
 		{
-			TournamentFixtureRow row = rows[num2++];
+			TournamentFixtureRow row = rows[rowIndex++];
 			TournamentDatabase.Match tournamentMatch = TournamentDatabase.GetCurrentMatch(gender, i);
 			TournamentMatchResult tournamentResult = tournamentData.Results[i];
 			// Logos are only set when both team indices are non-negative.
@@ -182,59 +181,56 @@ public class ScreenTournamentFixture : Screen
 				index = tournamentMatch.AwayTeamIndex;
 				row.LogoB.sprite = this.atlasTeamLogos.GetSprite(PlayerDatabase.TeamLogoHashesFixture[index]);
 			}
-			bool flag = tournamentResult.HomeTeamWon;
-			// The winner's name goes into the info text with the margin; the loser index computed
-			// next is not shown.
-			int num3 = (!flag) ? tournamentMatch.AwayTeamIndex : tournamentMatch.HomeTeamIndex;
-			int value = ((!flag) ? tournamentMatch.HomeTeamIndex : tournamentMatch.AwayTeamIndex);
-			row.InfoText.text = PlayerDatabase.TeamNamesNoLoc[num3].ToUpper() + " " + tournamentResult.WonBy;
+			// The winner's name goes into the info text with the margin.
+			int winnerIndex = tournamentResult.HomeTeamWon ? tournamentMatch.HomeTeamIndex : tournamentMatch.AwayTeamIndex;
+			row.InfoText.text = PlayerDatabase.TeamNamesNoLoc[winnerIndex].ToUpper() + " " + tournamentResult.WonBy;
 			row.TextV.text = "V";
 			RectTransform rowTransform = row.transform as RectTransform;
 			rowTransform.SetParent(scrollRect.content, false);
 			rowTransform.localScale = this.TournamentFixtureRowPrefab.transform.localScale;
-			rowTransform.localPosition = new Vector3(0f, euler, 0f);
-			euler -= 160f;
+			rowTransform.localPosition = new Vector3(0f, rowY, 0f);
+			rowY -= ItemHeight;
 		}
 		// Rows for matches not yet played go back to RowParent and are emptied, so rows from an
 		// earlier refresh do not linger.
-		for (int i = num; i < matchBase.Length; i++)
+		for (int i = shownCount; i < matchBase.Length; i++)
 		{
-			TournamentFixtureRow row2 = rows[num2++];
-			row2.Reset(this.RowParent);
+			TournamentFixtureRow row = rows[rowIndex++];
+			row.Reset(this.RowParent);
 		}
 	}
 
 	private void RefreshRowsFixture(Gender gender, RectTransform content, ScrollRect scrollRect, TournamentData tournamentData, TournamentFixtureRow[] rows)
 	{
-		int num;
-		int num2;
+		int playedCount;
+		int shownCount;
 		TournamentDatabase tb = TournamentDatabase.Instance;
 		TournamentDatabase.Match[] matchBase = tb.TournamentBase[(int)gender];
-		int num3 = TournamentDatabase.GetMaxMatches(gender);
-		float euler = 0f;
+		int maxMatches = TournamentDatabase.GetMaxMatches(gender);
+		float rowY = 0f;
 		if (!tournamentData.InProgress)
 		{
-			num = 0;
+			playedCount = 0;
 		}
 		else
 		{
-			num = tournamentData.CurrentMatch;
+			playedCount = tournamentData.CurrentMatch;
 		}
-		num2 = matchBase.Length - num;
+		shownCount = matchBase.Length - playedCount;
 		// Clamped at zero, as in CreateRowsFixture, in case the current match is past the end of
 		// the schedule.
-		if (num2 < 0)
+		if (shownCount < 0)
 		{
-			num2 = 0;
+			shownCount = 0;
 		}
-		content.sizeDelta = Vector2.up * (float)num2 * 160f;
+		content.sizeDelta = Vector2.up * shownCount * ItemHeight;
 		// Fixture row i shows match i plus the number played, so the first row is always the next
 		// match to play.
-		for (int i = 0; i < num2; i++)
+		for (int i = 0; i < shownCount; i++)
 		{
 			TournamentFixtureRow row = rows[i];
-			int num5 = i + num;
-			TournamentDatabase.Match tournamentMatch = TournamentDatabase.GetCurrentMatch(gender, num5);
+			int matchIndex = i + playedCount;
+			TournamentDatabase.Match tournamentMatch = TournamentDatabase.GetCurrentMatch(gender, matchIndex);
 			// A null match at or past GetMaxMatches is treated as a finals slot: offsets 0 and 1
 			// are the semi-finals and 2 is the final, shown with no logos and only the date from
 			// the base table.
@@ -258,12 +254,7 @@ public class ScreenTournamentFixture : Screen
 				// A venue of "TBD" shows the match name under the date instead of the venue.
 				if (tournamentMatch.Venue != "TBD")
 				{
-					row.InfoText.text = string.Concat(new string[]
-					{
-						tournamentMatch.Date,
-						"\n",
-						tournamentMatch.Venue.ToUpper()
-					});
+					row.InfoText.text = tournamentMatch.Date + "\n" + tournamentMatch.Venue.ToUpper();
 				}
 				else
 				{
@@ -272,39 +263,39 @@ public class ScreenTournamentFixture : Screen
 			}
 			else
 			{
-				switch (num5 - num3)
+				switch (matchIndex - maxMatches)
 				{
 				case 0:
 					row.LogoA.enabled = false;
 					row.LogoB.enabled = false;
 					row.TextV.text = ((gender != Gender.Male) ? "WBBL Semi Final 1" : "BBL Semi Final 1");
-					row.InfoText.text = matchBase[num5].Date;
+					row.InfoText.text = matchBase[matchIndex].Date;
 					break;
 				case 1:
 					row.LogoA.enabled = false;
 					row.LogoB.enabled = false;
 					row.TextV.text = ((gender != Gender.Male) ? "WBBL Semi Final 2" : "BBL Semi Final 2");
-					row.InfoText.text = matchBase[num5].Date;
+					row.InfoText.text = matchBase[matchIndex].Date;
 					break;
 				case 2:
 					row.LogoA.enabled = false;
 					row.LogoB.enabled = false;
 					row.TextV.text = ((gender != Gender.Male) ? "WBBL Final" : "BBL Final");
-					row.InfoText.text = matchBase[num5].Date;
+					row.InfoText.text = matchBase[matchIndex].Date;
 					break;
 				}
 			}
 			RectTransform rowTransform = row.transform as RectTransform;
 			rowTransform.SetParent(scrollRect.content, false);
 			rowTransform.localScale = this.TournamentFixtureRowPrefab.transform.localScale;
-			rowTransform.localPosition = new Vector3(0f, euler, 0f);
-			euler -= 160f;
+			rowTransform.localPosition = new Vector3(0f, rowY, 0f);
+			rowY -= ItemHeight;
 		}
 		// Hands the rows past the shown ones back to RowParent and empties them.
-		for (int i = num2; i < matchBase.Length; i++)
+		for (int i = shownCount; i < matchBase.Length; i++)
 		{
-			TournamentFixtureRow row2 = rows[num2++];
-			row2.Reset(this.RowParent);
+			TournamentFixtureRow row = rows[shownCount++];
+			row.Reset(this.RowParent);
 		}
 	}
 
@@ -392,7 +383,6 @@ public class ScreenTournamentFixture : Screen
 		TournamentData tournamentData = profile.TournamentData;
 		Gender gender = tournamentData.Gender;
 		CanvasGroup fixtureEnableGroup;
-		ScrollRect scrollRectFixtureEnable;
 		// The three other lists are hidden and made non-interactive at once, and only the chosen
 		// one fades in.
 		if (gender == Gender.Male)
@@ -400,7 +390,6 @@ public class ScreenTournamentFixture : Screen
 			if (this.display == ScreenTournamentFixture.Display.Fixture)
 			{
 				fixtureEnableGroup = this.FixtureBBLCanvasGroup;
-				scrollRectFixtureEnable = this.ScrollRectFixtureBBL;
 				this.FixtureWBBLCanvasGroup.alpha = 0f;
 				this.FixtureWBBLCanvasGroup.interactable = false;
 				this.FixtureWBBLCanvasGroup.blocksRaycasts = false;
@@ -414,7 +403,6 @@ public class ScreenTournamentFixture : Screen
 			else
 			{
 				fixtureEnableGroup = this.ResultsBBLCanvasGroup;
-				scrollRectFixtureEnable = this.ScrollRectResultsBBL;
 				this.ResultsWBBLCanvasGroup.alpha = 0f;
 				this.ResultsWBBLCanvasGroup.interactable = false;
 				this.ResultsWBBLCanvasGroup.blocksRaycasts = false;
@@ -429,7 +417,6 @@ public class ScreenTournamentFixture : Screen
 		else if (this.display == ScreenTournamentFixture.Display.Fixture)
 		{
 			fixtureEnableGroup = this.FixtureWBBLCanvasGroup;
-			scrollRectFixtureEnable = this.ScrollRectFixtureWBBL;
 			this.FixtureBBLCanvasGroup.alpha = 0f;
 			this.FixtureBBLCanvasGroup.interactable = false;
 			this.FixtureBBLCanvasGroup.blocksRaycasts = false;
@@ -443,7 +430,6 @@ public class ScreenTournamentFixture : Screen
 		else
 		{
 			fixtureEnableGroup = this.ResultsWBBLCanvasGroup;
-			scrollRectFixtureEnable = this.ScrollRectResultsWBBL;
 			this.ResultsBBLCanvasGroup.alpha = 0f;
 			this.ResultsBBLCanvasGroup.interactable = false;
 			this.ResultsBBLCanvasGroup.blocksRaycasts = false;
@@ -463,7 +449,7 @@ public class ScreenTournamentFixture : Screen
 		{
 			0f,
 			1f
-		}, 0.25f, new Func<float, float>(TransitionManager.TransitionSmooth), 1, 0f, delegate
+		}, 0.25f, TransitionManager.TransitionSmooth, 1, 0f, delegate
 		{
 			fixtureEnableGroup.interactable = true;
 			fixtureEnableGroup.blocksRaycasts = true;
@@ -480,18 +466,15 @@ public class ScreenTournamentFixture : Screen
 		Profile profile = pManager.Profile;
 		TournamentData tournamentData = profile.TournamentData;
 		CanvasGroup fixtureEnableGroup;
-		ScrollRect scrollRectFixtureEnable;
 		// Only the fixture group of the current gender is hidden here; results groups keep their
 		// state until the next fade hides them.
 		if (tournamentData.Gender == Gender.Male)
 		{
 			fixtureEnableGroup = this.FixtureBBLCanvasGroup;
-			scrollRectFixtureEnable = this.ScrollRectFixtureBBL;
 		}
 		else
 		{
 			fixtureEnableGroup = this.FixtureWBBLCanvasGroup;
-			scrollRectFixtureEnable = this.ScrollRectFixtureWBBL;
 		}
 		fixtureEnableGroup.alpha = 0f;
 		fixtureEnableGroup.interactable = false;
