@@ -194,8 +194,8 @@ public class TournamentData
     {
         Results = new List<TournamentMatchResult>();
 
-        // One ladder slot per team index. Reset walks the same 8 slots, so both counts must match.
-        int count = 8;
+        // One ladder slot per team index. Reset walks the same slots, so both counts must match.
+        int count = (int)PlayerDatabase.TeamName.Count;
         Ladder = new TournamentLadderTally[count];
 
         for (int i = 0; i < count; i++)
@@ -303,7 +303,7 @@ public class TournamentData
         Results.Clear();
         MatchData = null;
 
-        int count = 8;
+        int count = (int)PlayerDatabase.TeamName.Count;
 
         for (int i = 0; i < count; i++)
         {
@@ -320,13 +320,13 @@ public class TournamentData
         // A side bowled out is charged the full quota: with 20 overs, all out after 90 balls
         // counts as 120. Zero balls faced without being all out divides by zero and gives an
         // infinite or NaN rate.
-        float maxBallsInOver = maxOvers * 6;
+        float maxBalls = maxOvers * 6;
 
-        var aTeamBalls = result.TeamScores[0].Wickets < 10 ? result.TeamScores[0].Balls : maxBallsInOver;
-        var bTeamBalls = result.TeamScores[1].Wickets < 10 ? result.TeamScores[1].Balls : maxBallsInOver;
+        var aTeamBalls = result.TeamScores[0].Wickets < 10 ? result.TeamScores[0].Balls : maxBalls;
+        var bTeamBalls = result.TeamScores[1].Wickets < 10 ? result.TeamScores[1].Balls : maxBalls;
 
-        float nrrA = (float)result.TeamScores[0].Score / ((float)aTeamBalls / 6.0f);
-        float nrrB = (float)result.TeamScores[1].Score / ((float)bTeamBalls / 6.0f);
+        float nrrA = result.TeamScores[0].Score / (aTeamBalls / 6.0f);
+        float nrrB = result.TeamScores[1].Score / (bTeamBalls / 6.0f);
 
         Results.Add(result);
 
@@ -374,9 +374,6 @@ public class TournamentData
     /// </summary>
     public void AddResult(MatchData matchData, bool final)
     {
-        TournamentDatabase tournamentDatabase = TournamentDatabase.Instance;
-
-        var Base = tournamentDatabase.TournamentBase[(int)this.Gender];
         int matchIndex = CurrentMatch;
 
         var match = TournamentDatabase.GetCurrentMatch(gender, matchIndex);
@@ -466,18 +463,18 @@ public class TournamentData
                     float winPercentageANormalised = winPercentageA / (winPercentageA + winPercentageB);
                     float winPercentageBNormalised = winPercentageB / (winPercentageA + winPercentageB);
 
-                    const int runsPerOverTwenties = 5;
-                    const int runsPerOverT20s = 14;
+                    const int minRunsPerOver = 5;
+                    const int maxRunsPerOver = 14;
 
                     // First-innings runs are 5 to 14 per over before rating scaling: 100 to 279
                     // for 20 overs, since int Range excludes the max.
-                    var runsPerOverMin = runsPerOverTwenties * maxOvers;
-                    var runsPerOverMax = runsPerOverT20s * maxOvers;
+                    var minRuns = minRunsPerOver * maxOvers;
+                    var maxRuns = maxRunsPerOver * maxOvers;
 
                     var chanceResult = UnityEngine.Random.Range(0f, 100f) / 100.0f;
                     bool bWins = chanceResult < winPercentageBNormalised;
 
-                    resultA.Score = (int)(UnityEngine.Random.Range(runsPerOverMin, runsPerOverMax) * teamBattingA);
+                    resultA.Score = (int)(UnityEngine.Random.Range(minRuns, maxRuns) * teamBattingA);
                     resultA.Wickets = (int)(UnityEngine.Random.Range(2, 9) * teamBowlingB);
                     resultA.Balls = maxOvers * 6;
 
@@ -492,7 +489,7 @@ public class TournamentData
                     {
                         // The int upper bound is exclusive, and the clamp below keeps the chase
                         // under the target even when the range collapses.
-                        resultB.Score = UnityEngine.Random.Range((int)((runsPerOverMin - 1) * teamBattingA), resultA.Score - 1);
+                        resultB.Score = UnityEngine.Random.Range((int)((minRuns - 1) * teamBattingA), resultA.Score - 1);
                         if (resultB.Score >= resultA.Score)
                         {
                             resultB.Score = resultA.Score - 1;
@@ -551,23 +548,23 @@ public class TournamentData
         if (finalIndex < 2 && CurrentMatch >= maxMatches)
         {
             var match = new TournamentDatabase.Match();
-            var Ladder = ScreenTournamentLadder.GetLadder();
+            var sortedLadder = ScreenTournamentLadder.GetLadder();
 
-            match.Name = Base[maxMatches + (int)finalIndex].Name;
-            match.Date = Base[maxMatches + (int)finalIndex].Date;
-            match.DateShort = Base[maxMatches + (int)finalIndex].DateShort;
-            match.Time = Base[maxMatches + (int)finalIndex].Time;
-            match.Venue = Base[maxMatches + (int)finalIndex].Venue;
+            match.Name = Base[maxMatches + finalIndex].Name;
+            match.Date = Base[maxMatches + finalIndex].Date;
+            match.DateShort = Base[maxMatches + finalIndex].DateShort;
+            match.Time = Base[maxMatches + finalIndex].Time;
+            match.Venue = Base[maxMatches + finalIndex].Venue;
 
             if (finalIndex == 0)
             {
-                match.HomeTeamIndex = Ladder[0].TeamIndex;
-                match.AwayTeamIndex = Ladder[3].TeamIndex;
+                match.HomeTeamIndex = sortedLadder[0].TeamIndex;
+                match.AwayTeamIndex = sortedLadder[3].TeamIndex;
             }
             else
             {
-                match.HomeTeamIndex = Ladder[1].TeamIndex;
-                match.AwayTeamIndex = Ladder[2].TeamIndex;
+                match.HomeTeamIndex = sortedLadder[1].TeamIndex;
+                match.AwayTeamIndex = sortedLadder[2].TeamIndex;
             }
 
             return match;
@@ -575,18 +572,18 @@ public class TournamentData
         else if (finalIndex == 2 && CurrentMatch >= maxMatches + 2)
         {
             var match = new TournamentDatabase.Match();
-            var Ladder = ScreenTournamentLadder.GetLadder();
+            var sortedLadder = ScreenTournamentLadder.GetLadder();
 
-            match.Name = Base[maxMatches + (int)finalIndex].Name;
-            match.Date = Base[maxMatches + (int)finalIndex].Date;
-            match.DateShort = Base[maxMatches + (int)finalIndex].DateShort;
-            match.Time = Base[maxMatches + (int)finalIndex].Time;
-            match.Venue = Base[maxMatches + (int)finalIndex].Venue;
+            match.Name = Base[maxMatches + finalIndex].Name;
+            match.Date = Base[maxMatches + finalIndex].Date;
+            match.DateShort = Base[maxMatches + finalIndex].DateShort;
+            match.Time = Base[maxMatches + finalIndex].Time;
+            match.Venue = Base[maxMatches + finalIndex].Venue;
 
             // The results after the league are semi 0 then semi 1, each with the higher-placed
             // side at home.
-            match.HomeTeamIndex = Results[maxMatches].HomeTeamWon ? Ladder[0].TeamIndex : Ladder[3].TeamIndex;
-            match.AwayTeamIndex = Results[maxMatches + 1].HomeTeamWon ? Ladder[1].TeamIndex : Ladder[2].TeamIndex;
+            match.HomeTeamIndex = Results[maxMatches].HomeTeamWon ? sortedLadder[0].TeamIndex : sortedLadder[3].TeamIndex;
+            match.AwayTeamIndex = Results[maxMatches + 1].HomeTeamWon ? sortedLadder[1].TeamIndex : sortedLadder[2].TeamIndex;
 
             return match;
         }
