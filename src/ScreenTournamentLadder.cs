@@ -60,25 +60,21 @@ public class ScreenTournamentLadder : Screen
     {
         base.Load();
 
-        // The row count of eight here must match the team count in GetLadder and the length of
+        // The row count here must match the team count in GetLadder and the length of
         // tournamentData.Ladder.
-        TournamentLadderRows = new TournamentLadderRow[8];
+        TournamentLadderRows = new TournamentLadderRow[(int)PlayerDatabase.TeamName.Count];
 
         AtlasManager atlasManager = AtlasManager.Instance;
 
-        atlasTeamLogos = atlasManager.Atlases[StringExtensions.ToHash("AtlasTeamLogos", true)];
+        atlasTeamLogos = atlasManager.Atlases["AtlasTeamLogos".ToHash(true)];
 
         this.CreateRows();
     }
 
     private void CreateRows()
     {
-        ProfileManager profileManager = ProfileManager.Instance;
-        Profile profile = profileManager.Profile;
-        TournamentData tournamentData = profile.TournamentData;
-
-        GameObject gameObject = Instantiate(TournamentLadderRowTitlePrefab);
-        RectTransform rectTransform = gameObject.transform as RectTransform;
+        GameObject rowObject = Instantiate(TournamentLadderRowTitlePrefab);
+        RectTransform rectTransform = rowObject.transform as RectTransform;
         rectTransform.SetParent(LadderRectTransform, false);
         rectTransform.localScale = TournamentLadderRowTitlePrefab.transform.localScale;
         rectTransform.localRotation = TournamentLadderRowTitlePrefab.transform.localRotation;
@@ -86,16 +82,16 @@ public class ScreenTournamentLadder : Screen
         // + 2. This assumes every row prefab has the same height.
         rectTransform.localPosition = Vector3.down * rectTransform.sizeDelta.y;
 
-        for (int x = 0; x < 8; x++)
+        for (int x = 0; x < (int)PlayerDatabase.TeamName.Count; x++)
         {
-            gameObject = Instantiate(TournamentLadderRowPrefab);
-            rectTransform = gameObject.transform as RectTransform;
+            rowObject = Instantiate(TournamentLadderRowPrefab);
+            rectTransform = rowObject.transform as RectTransform;
             rectTransform.SetParent(LadderRectTransform, false);
             rectTransform.localScale = TournamentLadderRowPrefab.transform.localScale;
             rectTransform.localRotation = TournamentLadderRowPrefab.transform.localRotation;
             rectTransform.localPosition = Vector3.down * ( x + 2) * rectTransform.sizeDelta.y;
 
-            TournamentLadderRows[x] = gameObject.GetComponent<TournamentLadderRow>();
+            TournamentLadderRows[x] = rowObject.GetComponent<TournamentLadderRow>();
         }
     }
 
@@ -109,28 +105,28 @@ public class ScreenTournamentLadder : Screen
         Profile profile = profileManager.Profile;
         TournamentData tournamentData = profile.TournamentData;
 
-        int teams = 8;
+        int teams = (int)PlayerDatabase.TeamName.Count;
 
 
-        SortedTournamentLadderTally[] unsortedLadder = new SortedTournamentLadderTally[teams];
+        SortedTournamentLadderTally[] ladder = new SortedTournamentLadderTally[teams];
         for (int counter = 0; counter < teams; counter++)
         {
-            unsortedLadder[counter] = new SortedTournamentLadderTally();
-            unsortedLadder[counter].TeamIndex = counter;
-            unsortedLadder[counter].Tally = tournamentData.Ladder[counter];
+            ladder[counter] = new SortedTournamentLadderTally();
+            ladder[counter].TeamIndex = counter;
+            ladder[counter].Tally = tournamentData.Ladder[counter];
         }
 
-        Array.Sort(unsortedLadder, new LadderSort());
+        Array.Sort(ladder, new LadderSort());
 
-        return unsortedLadder;
+        return ladder;
     }
 
     private void RefreshLadder()
     {
-        // Ordered by points,
+        // Ordered by points, then net run rate.
         SortedTournamentLadderTally[] sortedLadder = GetLadder();
 
-        int teams = 8;
+        int teams = (int)PlayerDatabase.TeamName.Count;
 
         ProfileManager profileManager = ProfileManager.Instance;
         Profile profile = profileManager.Profile;
