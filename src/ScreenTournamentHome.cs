@@ -49,7 +49,7 @@ public class ScreenTournamentHome : Screen
     {
         base.Load();
 
-        atlasTeamLogos = AtlasManager.Instance.Atlases[StringExtensions.ToHash("AtlasTeamLogos", true)];
+        atlasTeamLogos = AtlasManager.Instance.Atlases["AtlasTeamLogos".ToHash(true)];
 
         CreateRows();
     }
@@ -61,18 +61,18 @@ public class ScreenTournamentHome : Screen
     /// </summary>
     private void CreateRows()
     {
-        GameObject gameObject = Instantiate(TournamentInfoPrefab);
-        tournamentInfoResults = gameObject.GetComponent<TournamentInfo>();
+        GameObject infoObject = Instantiate(TournamentInfoPrefab);
+        tournamentInfoResults = infoObject.GetComponent<TournamentInfo>();
         RectTransform rectTransform = tournamentInfoResults.transform as RectTransform;
         rectTransform.SetParent(ResultsTransfrom, false);
 
-        gameObject = Instantiate(TournamentInfoPrefab);
-        tournamentInfoLadder = gameObject.GetComponent<TournamentInfo>();
+        infoObject = Instantiate(TournamentInfoPrefab);
+        tournamentInfoLadder = infoObject.GetComponent<TournamentInfo>();
         rectTransform = tournamentInfoLadder.transform as RectTransform;
         rectTransform.SetParent(LadderTransfrom, false);
 
-        gameObject = Instantiate(TournamentInfoPrefab);
-        tournamentInfoFixture = gameObject.GetComponent<TournamentInfo>();
+        infoObject = Instantiate(TournamentInfoPrefab);
+        tournamentInfoFixture = infoObject.GetComponent<TournamentInfo>();
         rectTransform = tournamentInfoFixture.transform as RectTransform;
         rectTransform.SetParent(FixtureTransfrom, false);
     }
@@ -106,7 +106,6 @@ public class ScreenTournamentHome : Screen
 
         var sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
 
-        TournamentDatabase tournamentDatabase = TournamentDatabase.Instance;
         ProfileManager profileManager = ProfileManager.Instance;
         Profile profile = profileManager.Profile;
 
@@ -134,15 +133,13 @@ public class ScreenTournamentHome : Screen
 
             TeamData teamBattingFirst = matchData.TeamBattingFirst;
             TeamData teamBowling = matchData.GetOtherTeam(teamBattingFirst);
-            int teamBattingFirstIndex = teamBattingFirst.TeamIndex;
-            int teamBowlingIndex = teamBowling.TeamIndex;
             int teamBattingFirstBalls = teamBattingFirst.ValidBallsDelivered;
             int teamBowlingBalls = teamBowling.ValidBallsDelivered;
 
             // A side counts as having batted if it has any recorded delivery or any extras. Extras
             // are checked too, so a side whose only runs so far are extras still shows a score.
-            bool teamBalls = teamBattingFirst.GetDeliveryData(false).Count > 0 || teamBattingFirst.Extras != 0;
-            if (teamBalls)
+            bool hasBatted = teamBattingFirst.GetDeliveryData(false).Count > 0 || teamBattingFirst.Extras != 0;
+            if (hasBatted)
             {
                 CurrentTeamAScore.text = string.Format("{0}/{1}", teamBattingFirst.Wickets, teamBattingFirst.Score);
                 // Each side's overs come from the balls bowled by the other team's record, so the
@@ -155,8 +152,8 @@ public class ScreenTournamentHome : Screen
                 CurrentTeamAOvers.text = "YET TO BAT";
             }
 
-            teamBalls = teamBowling.GetDeliveryData(false).Count > 0 || teamBowling.Extras != 0;
-            if (teamBalls)
+            hasBatted = teamBowling.GetDeliveryData(false).Count > 0 || teamBowling.Extras != 0;
+            if (hasBatted)
             {
                 CurrentTeamBScore.text = string.Format("{0}/{1}", teamBowling.Wickets, teamBowling.Score);
                 CurrentTeamBOvers.text = string.Format("{0}/{1} OVERS", teamBattingFirstBalls / 6, teamBattingFirstBalls % 6);
@@ -262,9 +259,7 @@ public class ScreenTournamentHome : Screen
         Profile profile = profileManager.Profile;
         TournamentData tournamentData = profile.TournamentData;
 
-        TournamentDatabase tournamentDatabase = TournamentDatabase.Instance;
         Gender gender = profile.TournamentData.Gender;
-        TournamentDatabase.Match[] tournamentBase = tournamentDatabase.TournamentBase[(int)gender];
 
         TournamentInfoRow row;
         int matchIndex = tournamentData.CurrentMatch - 1;
@@ -284,9 +279,9 @@ public class ScreenTournamentHome : Screen
                 TournamentMatchResult result = tournamentData.Results[matchResultIndex];
                 TournamentDatabase.Match match = TournamentDatabase.GetCurrentMatch(gender, matchResultIndex);
 
-                bool homeTeam = result.HomeTeamWon;
-                int winnerIndex = homeTeam ? match.HomeTeamIndex : match.AwayTeamIndex;
-                int loserIndex = homeTeam ? match.AwayTeamIndex : match.HomeTeamIndex;
+                bool homeTeamWon = result.HomeTeamWon;
+                int winnerIndex = homeTeamWon ? match.HomeTeamIndex : match.AwayTeamIndex;
+                int loserIndex = homeTeamWon ? match.AwayTeamIndex : match.HomeTeamIndex;
 
                 row.TeamAIcon.sprite = atlasTeamLogos.GetSprite(PlayerDatabase.TeamLogoHashesFixture[winnerIndex]);
                 row.TeamBIcon.sprite = atlasTeamLogos.GetSprite(PlayerDatabase.TeamLogoHashesFixture[loserIndex]);
@@ -319,14 +314,6 @@ public class ScreenTournamentHome : Screen
         tournamentInfoLadder.Option.onClick.AddListener(ButtonLadder_OnClick);
         tournamentInfoLadder.OptionText.text = "VIEW LADDER";
         tournamentInfoLadder.HeaderText.text = "Top 3";
-
-        ProfileManager profileManager = ProfileManager.Instance;
-        Profile profile = profileManager.Profile;
-        TournamentData tournamentData = profile.TournamentData;
-
-        TournamentDatabase tournamentDatabase = TournamentDatabase.Instance;
-        Gender gender = profile.TournamentData.Gender;
-        TournamentDatabase.Match[] tournamentBase = tournamentDatabase.TournamentBase[(int)gender];
 
         TournamentInfoRow row;
 
