@@ -31,7 +31,7 @@ public class ScreenTournamentProfile : Screen
 
         // The logo atlas is looked up by the hash of its name, so an atlas named "AtlasTeamLogos"
         // must already be registered with AtlasManager.
-        atlasTeamLogos = AtlasManager.Instance.Atlases[StringExtensions.ToHash("AtlasTeamLogos", true)];
+        atlasTeamLogos = AtlasManager.Instance.Atlases["AtlasTeamLogos".ToHash(true)];
 
         // The confirmation screen loads asynchronously, so screenConfirmation stays null until
         // this callback runs.
@@ -116,18 +116,13 @@ public class ScreenTournamentProfile : Screen
         TeamData teamDataBattingFirst = matchData.TeamBattingFirst;
         TeamData teamDataBowlingFirst = matchData.GetOtherTeam(teamDataBattingFirst);
 
-        int firstTeamIndex = teamDataBattingFirst.TeamIndex;
-        int secondTeamIndex = teamDataBowlingFirst.TeamIndex;
-
         int firstTeamBallsDelivered = teamDataBattingFirst.ValidBallsDelivered;
         int secondTeamBallsDelivered = teamDataBowlingFirst.ValidBallsDelivered;
 
         // A side counts as having batted once it has any recorded delivery or any extras.
-        bool result = (teamDataBattingFirst.GetDeliveryData(false).Count == 0 && teamDataBattingFirst.Extras == 0)
-            ? false
-            : true;
+        bool hasBatted = teamDataBattingFirst.GetDeliveryData(false).Count > 0 || teamDataBattingFirst.Extras != 0;
 
-        if (result)
+        if (hasBatted)
         {
             // The score reads wickets then runs, e.g. "2/145".
             TeamAScore.text = string.Format("{0}/{1}", teamDataBattingFirst.Wickets, teamDataBattingFirst.Score);
@@ -141,11 +136,9 @@ public class ScreenTournamentProfile : Screen
             TeamAOvers.text = "YET TO BAT";
         }
 
-        result = (teamDataBowlingFirst.GetDeliveryData(false).Count == 0 && teamDataBowlingFirst.Extras == 0)
-            ? false
-            : true;
+        hasBatted = teamDataBowlingFirst.GetDeliveryData(false).Count > 0 || teamDataBowlingFirst.Extras != 0;
 
-        if (result)
+        if (hasBatted)
         {
             TeamBScore.text = string.Format("{0}/{1}", teamDataBowlingFirst.Wickets, teamDataBowlingFirst.Score);
             TeamBOvers.text = string.Format("{0}/{1} OVERS", firstTeamBallsDelivered / 6, firstTeamBallsDelivered % 6);
