@@ -28,7 +28,7 @@ public class ScreenTournamentComplete : Screen
 	protected override void Load()
 	{
 		base.Load();
-		this.atlasTeamLogos = AtlasManager.Instance.Atlases[StringExtensions.ToHash("AtlasTeamLogos", true)];
+		this.atlasTeamLogos = AtlasManager.Instance.Atlases["AtlasTeamLogos".ToHash(true)];
 	}
 
 	protected override void OnDestroy()
@@ -53,13 +53,12 @@ public class ScreenTournamentComplete : Screen
 		TournamentMatchResult result = scene.tournamentResult;
 		// A loss for the home team means the away team is the champion, so this index drives the
 		// colour, logo and name below.
-		int teamIndex = ((!result.HomeTeamWon) ? result.AwayTeamIndex : result.HomeTeamIndex);
+		int teamIndex = result.HomeTeamWon ? result.HomeTeamIndex : result.AwayTeamIndex;
 		this.winningTeamColour = PlayerDatabase.TeamColors[teamIndex];
 		this.ImageLogoWinner.sprite = this.atlasTeamLogos.GetSprite(PlayerDatabase.TeamLogoHashesFull[teamIndex]);
 		ProfileManager pManager = ProfileManager.Instance;
 		Profile profile = pManager.Profile;
 		TournamentData tournamentData = profile.TournamentData;
-		TournamentDatabase tb = TournamentDatabase.Instance;
 		if (profile.TournamentData.Gender == Gender.Male)
 		{
 			this.TextWinner.text = PlayerDatabase.TeamNamesAllCaps[teamIndex] + "\nBBL|06 CHAMPIONS";
@@ -136,7 +135,7 @@ public class ScreenTournamentComplete : Screen
 		glowGroupMaterial.SetFloat("_FlashRate", -1f);
 		// RevertPanels is passed as the callback, so the panels and glow stay in share mode until
 		// the share call invokes it.
-		share.ShareScreenshotWithText(message, new Action(this.RevertPanels));
+		share.ShareScreenshotWithText(message, this.RevertPanels);
 		GameAnalytics.NewDesignEvent("Share:TournamentComplete");
 	}
 
@@ -169,7 +168,7 @@ public class ScreenTournamentComplete : Screen
 			if (i < 2)
 			{
 				Renderer renderer = system.GetComponent<Renderer>();
-				renderer.sharedMaterial.SetColor("_TintColor", this.winningTeamColour * ((float)i + 0.5f));
+				renderer.sharedMaterial.SetColor("_TintColor", this.winningTeamColour * (i + 0.5f));
 			}
 			if (!system.isPlaying)
 			{
