@@ -61,18 +61,18 @@ public class ScreenTeamSelectTournament : Screen
 			sceneStructure.ScreenNavBar.ShowHomeButton();
 			// The title follows the gender chosen in the current scene; only Male gives the BBL
 			// title.
-			sceneStructure.ScreenNavBar.Title.text = (Gender)sceneStructure.GenderSelected == Gender.Male ? "BBL TOURNAMENT" : "WBBL TOURNAMENT";
+			sceneStructure.ScreenNavBar.Title.text = sceneStructure.GenderSelected == Gender.Male ? "BBL TOURNAMENT" : "WBBL TOURNAMENT";
 		}
 
 		// background and colours
-		ImageBackgroundScorchers.color = PlayerDatabase.TeamColors[ 5 ];
-		ImageBackgroundThunder.color = PlayerDatabase.TeamColors[ 7 ];
-		ImageBackgroundHurricanes.color = PlayerDatabase.TeamColors[ 2 ];
-		ImageBackgroundHeat.color = PlayerDatabase.TeamColors[ 1 ];
-		ImageBackgroundStrikers.color = PlayerDatabase.TeamColors[ 0 ];
-		ImageBackgroundRenegades.color = PlayerDatabase.TeamColors[ 3 ];
-		ImageBackgroundSixers.color = PlayerDatabase.TeamColors[ 6 ];
-		ImageBackgroundStars.color = PlayerDatabase.TeamColors[ 4 ];
+		ImageBackgroundScorchers.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Scorchers ];
+		ImageBackgroundThunder.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Thunder ];
+		ImageBackgroundHurricanes.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Hurricanes ];
+		ImageBackgroundHeat.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Heat ];
+		ImageBackgroundStrikers.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Strikers ];
+		ImageBackgroundRenegades.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Renegades ];
+		ImageBackgroundSixers.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Sixers ];
+		ImageBackgroundStars.color = PlayerDatabase.TeamColors[ (int)PlayerDatabase.TeamName.Stars ];
 	}
 	
 	//--------------------------------------------------------------------------------------------------------------
@@ -102,7 +102,7 @@ public class ScreenTeamSelectTournament : Screen
 	public void ButtonScorchers_OnClick()
 	{
 		// SelectTeam runs before the event, so listeners see the updated profile.
-		SelectTeam( 5 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Scorchers );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -115,7 +115,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonThunder_OnClick()
 	{
-		SelectTeam( 7 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Thunder );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -128,7 +128,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonHurricanes_OnClick()
 	{
-		SelectTeam( 2 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Hurricanes );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -141,7 +141,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonHeat_OnClick()
 	{
-		SelectTeam( 1 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Heat );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -154,7 +154,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonStrikers_OnClick()
 	{
-		SelectTeam( 0 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Strikers );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -167,7 +167,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonRenegades_OnClick()
 	{
-		SelectTeam( 3 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Renegades );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -180,7 +180,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonSixers_OnClick()
 	{
-		SelectTeam( 6 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Sixers );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
@@ -193,7 +193,7 @@ public class ScreenTeamSelectTournament : Screen
 	
 	public void ButtonStars_OnClick()
 	{
-		SelectTeam( 4 );
+		SelectTeam( (int)PlayerDatabase.TeamName.Stars );
 		
 		// invoke callback
 		if( this.SelectionMade != null )
