@@ -114,9 +114,7 @@ public class Profile
 
     public int UnlockCode(string code)
     {
-        int result = Codes.UnlockCode(code);
-        
-        return result;
+        return Codes.UnlockCode(code);
     }
 
     public MatchData GetCurrentMatchData()
@@ -247,8 +245,8 @@ public class Profile
     public void UpdateBest(MatchData matchData)
     {
         bool humanBattedFirst = matchData.HumanTeamIndex == matchData.TeamBattingFirstIndex;        
-        TeamData human = matchData.TeamBattingFirst;
-        TeamData bot = matchData.GetOtherTeam(human);
+        TeamData teamBattingFirst = matchData.TeamBattingFirst;
+        TeamData teamBattingSecond = matchData.GetOtherTeam(teamBattingFirst);
 
         Difficulty difficulty = MatchOptions.Difficulty;
         int oversIndex = 0;
@@ -264,11 +262,11 @@ public class Profile
         
         if(humanBattedFirst == true)
         {
-            BestFigures[(int)difficulty, oversIndex].UpdateBest(human.Score, human.Wickets, human.ValidBallsFaced != 0, bot.Score, bot.Wickets, bot.ValidBallsFaced != 0);
+            BestFigures[(int)difficulty, oversIndex].UpdateBest(teamBattingFirst.Score, teamBattingFirst.Wickets, teamBattingFirst.ValidBallsFaced != 0, teamBattingSecond.Score, teamBattingSecond.Wickets, teamBattingSecond.ValidBallsFaced != 0);
         }
         else
         {
-            BestFigures[(int)difficulty, oversIndex].UpdateBest(bot.Score, bot.Wickets, bot.ValidBallsFaced != 0, human.Score, human.Wickets, human.ValidBallsFaced != 0);
+            BestFigures[(int)difficulty, oversIndex].UpdateBest(teamBattingSecond.Score, teamBattingSecond.Wickets, teamBattingSecond.ValidBallsFaced != 0, teamBattingFirst.Score, teamBattingFirst.Wickets, teamBattingFirst.ValidBallsFaced != 0);
         }
     }
     
