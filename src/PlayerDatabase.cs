@@ -446,8 +446,8 @@ public class PlayerDatabase : MonoBehaviour
 	public void GenerateTeam(TeamData team)
 	{
 		var databaseTeam = Teams[team.TeamIndex];
-		var genderIndex = team.Gender;
-		var players = databaseTeam.Players[(int)genderIndex];
+		var gender = team.Gender;
+		var players = databaseTeam.Players[(int)gender];
 
 		// Add batsmen
 
