@@ -47,7 +47,7 @@ public class PageBowlingScorecard : PageScorecard {
 		// The loop leaves offset at the number of rows filled; the second loop hides the rest.
 		for (; offset < teamData.BowlingOrderCount; ++offset)
 		{
-		 	int playerIndex = battingTeam.GetPlayerIndexForBolwingOrder(offset);
+		 	int playerIndex = battingTeam.GetPlayerIndexForBowlingOrder(offset);
 			var playerName = battingTeam.GetPlayerName(playerIndex).ToUpper();
 		if (playerName.Length > 19) {
 				playerName = battingTeam.GetShortPlayerName(playerIndex).ToUpper();

@@ -167,7 +167,7 @@ public class TeamData {
       return WicketsInOver[over];
    }
 
-   public int GetPlayerIndexForBolwingOrder(int bowlingOrder)
+   public int GetPlayerIndexForBowlingOrder(int bowlingOrder)
    {
       for (var p = 0; p < 11; p++) {
          var player = GetDatabasePlayer(p);
