@@ -76,8 +76,7 @@ public class TeamData {
    [JsonIgnore] public int OversCompleted {
       get {
          // Overs are counted from legal balls faced; e.g. 13 balls is 2 overs.
-         var oversCompleted = ValidBallsFaced / 6;
-         return oversCompleted;
+         return ValidBallsFaced / 6;
       }
    }
 
@@ -89,7 +88,7 @@ public class TeamData {
    public float RunRate {
       get {
          if (ValidBallsFaced > 0) {
-            return (((float) Score / (float) ValidBallsFaced) * 6.0f);
+            return (((float) Score / ValidBallsFaced) * 6.0f);
          }
 
          // Before any legal ball the plain score is returned instead of dividing by zero.
