@@ -140,7 +140,7 @@ public class ScreenHUD : Screen
 
 		for (int i = 0; i < 14; i++)
 		{
-			GameObject dotObj = (GameObject)GameObject.Instantiate(FieldRadarDotPrefab);
+			GameObject dotObj = GameObject.Instantiate(FieldRadarDotPrefab);
 			RectTransform rect = dotObj.transform as RectTransform;
 			rect.SetParent(FieldRadar.transform, false);
 			if (i == 13)
@@ -208,9 +208,6 @@ public class ScreenHUD : Screen
 
 	private void UpdatePowerBar()
 	{
-		ProfileManager profileManager = ProfileManager.Instance;
-		Profile profile = profileManager.Profile;
-		
 		var barSizeDelta = PowerBarForeground.sizeDelta;
 		// The foreground height follows the requested swipe speed directly. The current value and
 		// velocity fields are only zeroed in ResetSwipeSpeed.
@@ -227,11 +224,10 @@ public class ScreenHUD : Screen
 		}
 
 		Fielders fielders = sceneGameplay.Fielders;
-		Batters batsman = sceneGameplay.Batters;
+		Batters batters = sceneGameplay.Batters;
 
 		for (int d = 0; d < fieldRadarDots.Length; d++)
 		{
-			Image dotImage = fieldRadarDots[d];
 			Vector3 worldPosition;
 			if (d < 11)
 			{
@@ -242,7 +238,7 @@ public class ScreenHUD : Screen
 			else if (d < 13)
 			{
 				int batsmanIndex = d - 11;
-				Batsman b = batsman.Batsmen[batsmanIndex];
+				Batsman b = batters.Batsmen[batsmanIndex];
 				//Note: using animator position, but could use MillionthVector and multiply by VerticalScale
 				worldPosition = b.Animator.transform.position;
 			}
@@ -335,7 +331,6 @@ public class ScreenHUD : Screen
 		TeamData battingTeam = matchData.BattingTeam;
 		TeamData bowlingTeam = matchData.BowlingTeam;
 		PlayerData bowlerData = bowlingTeam.Players[bowlingTeam.PlayerIndexBowler];
-		PlayerDatabase.Team.Player bowlerdbData = playerDatabase.GetPlayer(bowlingTeam.TeamIndex, bowlerData.PlayerDatabasePlayerIndex, bowlingTeam.Gender);
 
 		BowlerDataName.text = bowlingTeam.GetShortPlayerName(bowlingTeam.PlayerIndexBowler).ToUpper();
 		
@@ -439,7 +434,7 @@ public class ScreenHUD : Screen
 						// The run rate is runs per six valid balls, e.g. 45 runs from 30 balls
 						// gives 9.00. The check above keeps it at 0 before the first valid ball,
 						// so there is no division by zero.
-						runRate = 6.0f * ((float)matchData.BattingTeam.Score / (float)matchData.BowlingTeam.ValidBallsDelivered);
+						runRate = 6.0f * ((float)matchData.BattingTeam.Score / matchData.BowlingTeam.ValidBallsDelivered);
 					}
 					
 					Target.text = string.Format("RUN RATE: \t{0}", runRate.ToString("F2"));
@@ -471,7 +466,7 @@ public class ScreenHUD : Screen
 					float runRate = 0.0f;
 					if (matchData.BowlingTeam.ValidBallsDelivered > 0)
 					{
-						runRate = 6.0f * ((float)matchData.BattingTeam.Score / (float)matchData.BowlingTeam.ValidBallsDelivered);
+						runRate = 6.0f * ((float)matchData.BattingTeam.Score / matchData.BowlingTeam.ValidBallsDelivered);
 					}
 					
 					Target.text = string.Format("RUN RATE: \t{0}", runRate.ToString("F2"));
@@ -517,8 +512,6 @@ public class ScreenHUD : Screen
 	
 	private IEnumerator ShowNoBallCoroutine(System.Action showScoreComplete)
 	{
-		Color textColor = Color.red;
-
 		yield return null;
 		if (showScoreComplete != null)
 		{
@@ -560,8 +553,6 @@ public class ScreenHUD : Screen
 		{
 			QueueTransition(majorScore.ToString(), 3.0f, PlayerDatabase.TeamColors[matchData.BattingTeam.TeamIndex], Color.white);
 		}
-
-		SceneGameplay sceneGameplay = SceneManager.Instance.CurrentScene as SceneGameplay;
 
 		if (showScoreComplete != null)
 		{
@@ -706,7 +697,7 @@ public class ScreenHUD : Screen
 		OutContentLabels[(int)OutContent.BatsmanName].text = battingTeam.GetShortPlayerName(outBatsmanPlayerData.PlayerIndex).ToUpper();
 
 		OutContentLabels[(int)OutContent.Fours].text = matchData.SuperOver ? outBatsmanPlayerData.FoursInSuperOver.ToString() : outBatsmanPlayerData.Fours.ToString();
-		OutContentLabels[(int)OutContent.Sixes].text = matchData.SuperOver ? outBatsmanPlayerData.SixesInSuperOver.ToString() : outBatsmanPlayerData.Sixes.ToString(); ;
+		OutContentLabels[(int)OutContent.Sixes].text = matchData.SuperOver ? outBatsmanPlayerData.SixesInSuperOver.ToString() : outBatsmanPlayerData.Sixes.ToString();
 		OutContentLabels[(int)OutContent.BallsFaced].text = matchData.SuperOver ? '(' + outBatsmanPlayerData.BallsFacedSuperOver.ToString() + ')' : '(' + outBatsmanPlayerData.BallsFaced.ToString() + ')' ;
 	}
 
@@ -795,7 +786,6 @@ public class ScreenHUD : Screen
 	private void UpdateStrikerIndicator()
 	{
 		TeamData battingTeam = matchData.BattingTeam;
-		TeamData bowlingTeam = matchData.BowlingTeam;
 		
 		Vector3 strikerIndicatorPos = StrikerIndicator.transform.position;
 		// The striker arrow only moves vertically, lining up with the name label at
@@ -810,7 +800,7 @@ public class ScreenHUD : Screen
 		
 		// Super-over deliveries are read from slot 20 of BallsDeliveredInEachOver, so that array
 		// must hold at least 21 entries. Otherwise the slot is the over in progress.
-		int currentOver = matchData.SuperOver ? 20 : bowlingTeam.ValidBallsDelivered / 6;
+		int currentOver = matchData.SuperOver ? MatchData.MaxOvers : bowlingTeam.ValidBallsDelivered / 6;
 		
 		int ballsDeliveredInCurrentOver = bowlingTeam.BallsDeliveredInEachOver[currentOver];
 		
