@@ -400,10 +400,10 @@ public class SceneGameplay : Scene
     {
         DecalManager.RenderDecalSheet(matchData);
         
-        bool otherTeamBatFirst = !matchData.HumanBatting;
+        bool aiBatting = !matchData.HumanBatting;
         
         // Batter Init
-        Batters.InitialiseInnings(otherTeamBatFirst);
+        Batters.InitialiseInnings(aiBatting);
         
         // Fielders Init
         Fielders.InitialiseInnings(matchData.HumanBatting);
@@ -745,7 +745,7 @@ public class SceneGameplay : Scene
                 bowlingTeam.GetDatabasePlayer(bowlingTeam.BowlerPlayerIndex);
                 
         // Check is a batter fifty has been scored
-        int tempFifty = 0;
+        int milestone = 0;
         if (!matchData.SuperOver)
         {
             int scoreBefore = matchData.BattingTeam.StrikerPlayerData.Score;
@@ -753,7 +753,7 @@ public class SceneGameplay : Scene
         
             // The loop reports the first milestone the striker's score crosses on this ball. It
             // stops at the first milestone not yet reached, because the list is in ascending
-            // order. Example: going from 48 to 54 crosses 50, so tempFifty is 50. Scores above 300
+            // order. Example: going from 48 to 54 crosses 50, so milestone is 50. Scores above 300
             // never trigger a milestone.
             int[] fiftyScores = new int[] { 50, 100, 150, 200, 250, 300 };
             
@@ -763,7 +763,7 @@ public class SceneGameplay : Scene
                 {
                     if (scoreBefore < fiftyScores[i])
                     {
-                        tempFifty = fiftyScores[i];
+                        milestone = fiftyScores[i];
                         break;
                     }
                 }
@@ -811,7 +811,7 @@ public class SceneGameplay : Scene
         {
             int runs = deliveryData.Score;
             TeamData battingTeam = matchData.BattingTeam;
-            ScreenHUD.ShowBattingScore(runs, tempFifty, () =>
+            ScreenHUD.ShowBattingScore(runs, milestone, () =>
             {
                 ScoreComplete();
             });
@@ -1248,8 +1248,8 @@ public class SceneGameplay : Scene
     {
         Ball.BallHit = true; //don't want it to do the wicket animation when dismissed by LBW.
 
-        Vector3 nxtBouncePosition = Ball.GetFirstBouncePosition();
-        float firstBounceBoundary = BoundaryCheck(nxtBouncePosition, BoundaryType.Rope);
+        Vector3 firstBouncePosition = Ball.GetFirstBouncePosition();
+        float firstBounceBoundary = BoundaryCheck(firstBouncePosition, BoundaryType.Rope);
 
         Vector3 endPosition = Ball.CurrentTrajectory.GetPositionAt(Ball.CurrentTrajectory.Duration);
         float endPositionBoundary = BoundaryCheck(endPosition, BoundaryType.Rope);
@@ -1258,10 +1258,10 @@ public class SceneGameplay : Scene
         
         int score = 0;
 
-        bool intercept;
+        bool safeBoundary;
         Fielders.InterceptType interceptType;
         float fieldTime;
-        bool interceptedOnFirstBounceTOrF;
+        bool caught;
 
         MatchData matchData = ProfileManager.Instance.Profile.GetCurrentMatchData();
         TeamData bowlingTeam = matchData.BowlingTeam;
@@ -1274,15 +1274,15 @@ public class SceneGameplay : Scene
             bool collides = Stumps[BattingEnd].TestTrajectoryIntersection(Ball.CurrentTrajectory);
             if (!collides) {
             
-                Fielder fielder = Fielders.FieldBall (out intercept, out interceptType, out fieldTime, out interceptedOnFirstBounceTOrF);
+                Fielder fielder = Fielders.FieldBall (out safeBoundary, out interceptType, out fieldTime, out caught);
                 
                 // The hit-sound pitch rises with ball speed. Example: a speed of 35 gives a pitch
                 // of 0.95 + 0.2 = 1.15.
-                float bHP = 0.95f + ((Ball.Speed - 15f)/(100f));
+                float hitPitch = 0.95f + ((Ball.Speed - 15f)/(100f));
                 
                 if (interceptType == Fielders.InterceptType.Intercept)
                 {
-                    if (!interceptedOnFirstBounceTOrF)
+                    if (!caught)
                     {
                          
                         BallTrajectory trajectory = Ball.CurrentTrajectory;
@@ -1312,7 +1312,7 @@ public class SceneGameplay : Scene
                     }
                     
                     AudioSource ball_hit = AudioManager.Instance.PlaySound("sfx_ball_bathit_light_01", "SFX");
-                    ball_hit.pitch = bHP;
+                    ball_hit.pitch = hitPitch;
                     ball_hit.volume = 1f;
                     
                 }
@@ -1331,7 +1331,7 @@ public class SceneGameplay : Scene
                         if (CrowdManager != null) CrowdManager.Boundary();
                         
                         AudioSource ball_hit = AudioManager.Instance.PlaySound("sfx_ball_bathit_heavy_01", "SFX");
-                        ball_hit.pitch = bHP;
+                        ball_hit.pitch = hitPitch;
                         ball_hit.volume = 1f;
 
                         
@@ -1358,7 +1358,7 @@ public class SceneGameplay : Scene
                         
                         
                         AudioSource ball_hit = AudioManager.Instance.PlaySound("sfx_ball_bathit_heavy_01", "SFX");
-                        ball_hit.pitch = bHP;
+                        ball_hit.pitch = hitPitch;
                         ball_hit.volume = 1f;
                         
                         Invoke("StartFlameJets", 1.0f);
@@ -1403,13 +1403,13 @@ public class SceneGameplay : Scene
     
     void UpdateMatchProgress()
     {
-        int runOcurredOnDeliveryIndex = -1;
+        int catchingPlayerIndex = -1;
         // The catching fielder's player index is passed to the progress step, or -1 when there is
         // no catch. The fielder is then cleared so it cannot carry over to the next ball.
         if (catchingFielder != null)
-            runOcurredOnDeliveryIndex = catchingFielder.PlayerIndex;
+            catchingPlayerIndex = catchingFielder.PlayerIndex;
         
-        matchData.Progress(runOcurredOnDeliveryIndex);
+        matchData.Progress(catchingPlayerIndex);
         
         // This allows fireworks to play again on the next boundary.
         playingFireworksEffect = false;
@@ -2036,31 +2036,31 @@ public class SceneGameplay : Scene
         }
         else
         {
-            TeamData teamBattingIndex = matchData.TeamBattingFirst;
-            TeamData teamBowlingIndex = matchData.GetOtherTeam(teamBattingIndex);
+            TeamData teamBattingFirst = matchData.TeamBattingFirst;
+            TeamData teamBowlingFirst = matchData.GetOtherTeam(teamBattingFirst);
             
             // In a tie, the winner's colour is taken from the super-over scores. If those are also
             // equal, the second team's colour is used.
-            if (teamBattingIndex.Score == teamBowlingIndex.Score)
+            if (teamBattingFirst.Score == teamBowlingFirst.Score)
             {
-                if (teamBattingIndex.SuperOver.Score > teamBowlingIndex.SuperOver.Score)
+                if (teamBattingFirst.SuperOver.Score > teamBowlingFirst.SuperOver.Score)
                 {
-                    teamColor = PlayerDatabase.TeamColors[teamBattingIndex.TeamIndex];
+                    teamColor = PlayerDatabase.TeamColors[teamBattingFirst.TeamIndex];
                 }
                 else
                 {
-                    teamColor = PlayerDatabase.TeamColors[teamBowlingIndex.TeamIndex];
+                    teamColor = PlayerDatabase.TeamColors[teamBowlingFirst.TeamIndex];
                 }
             }
             else
             {
-                if (teamBattingIndex.Score > teamBowlingIndex.Score)
+                if (teamBattingFirst.Score > teamBowlingFirst.Score)
                 {
-                    teamColor = PlayerDatabase.TeamColors[teamBattingIndex.TeamIndex];
+                    teamColor = PlayerDatabase.TeamColors[teamBattingFirst.TeamIndex];
                 }
                 else
                 {
-                    teamColor = PlayerDatabase.TeamColors[teamBowlingIndex.TeamIndex];
+                    teamColor = PlayerDatabase.TeamColors[teamBowlingFirst.TeamIndex];
                 }
             }
 
@@ -2077,8 +2077,8 @@ public class SceneGameplay : Scene
 
                 // Particle sprite emitter color
                 UE.Renderer rend = effect.GetComponent<Renderer>();
-                UE.Material _m = rend.sharedMaterial;
-                _m.SetColor("_TintColor", teamColor * (i + 0.5f));
+                UE.Material material = rend.sharedMaterial;
+                material.SetColor("_TintColor", teamColor * (i + 0.5f));
             }
             
             effect.Clear(); 
