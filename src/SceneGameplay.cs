@@ -810,7 +810,6 @@ public class SceneGameplay : Scene
         else
         {
             int runs = deliveryData.Score;
-            TeamData battingTeam = matchData.BattingTeam;
             ScreenHUD.ShowBattingScore(runs, milestone, () =>
             {
                 ScoreComplete();
@@ -1112,7 +1111,6 @@ public class SceneGameplay : Scene
         }
         
         
-        TournamentData tournamentData = profile.TournamentData;
         // A non-null result from MatchComplete means there is a tournament result screen to show
         // on Continue.
         TournamentMatchResult matchResult = profile.MatchComplete();
@@ -1166,7 +1164,6 @@ public class SceneGameplay : Scene
         EndOfMatchCamera(true);
         
         var profile = profileManager.Profile;
-        var tournamentData = profile.TournamentData;
         TournamentMatchResult matchResult = profile.MatchComplete();
         if (matchResult != null)
         {
@@ -1699,8 +1696,6 @@ public class SceneGameplay : Scene
     
     void ShowOver()
     {
-        PlayerData playerData = matchData.BowlingTeam.Players[matchData.BowlingTeam.PlayerIndexBowler];
-
         var maidenOver = matchData.Over();
         
         if (maidenOver)
@@ -2448,9 +2443,7 @@ public class SceneGameplay : Scene
     {
         Vector3 local = new Vector3(0f, 0f, 7f);
         
-        Vector3 camPos = GameCamera.transform.parent.localToWorldMatrix.MultiplyPoint(local);
-        
-        Vector3 cameraPosition = camPos;
+        Vector3 cameraPosition = GameCamera.transform.parent.localToWorldMatrix.MultiplyPoint(local);
         
         
         // The camera looks at a point 20 units above the field origin.
