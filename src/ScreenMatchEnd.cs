@@ -42,7 +42,6 @@ public class ScreenMatchEnd : Screen
     public override void Enable()
     {
         base.Enable();
-        SceneStructure sceneStructure = SceneManager.Instance.CurrentScene as SceneStructure;
         
         ScreenManager.Instance.ScreenBackground.Disable();
         
@@ -144,14 +143,14 @@ public class ScreenMatchEnd : Screen
                 this.WinnerLogo.sprite = atlasTeamLogos.GetSprite(PlayerDatabase.TeamLogoHashesFull[secondTeam.TeamIndex]);
                 // The chasing side wins by wickets in hand, ten minus those lost, e.g. 4 down
                 // gives "6 WICKETS".
-                int ballsRemaining     = 10 - secondTeam.Wickets;
-                if (ballsRemaining == 1)
+                int wicketsRemaining   = 10 - secondTeam.Wickets;
+                if (wicketsRemaining == 1)
                 {
-                    this.TitleText.text = string.Format("{0} WIN BY {1} WICKET", secondTeamName, ballsRemaining);
+                    this.TitleText.text = string.Format("{0} WIN BY {1} WICKET", secondTeamName, wicketsRemaining);
                 }
                 else
                 {
-                    this.TitleText.text = string.Format("{0} WIN BY {1} WICKETS", secondTeamName, ballsRemaining);
+                    this.TitleText.text = string.Format("{0} WIN BY {1} WICKETS", secondTeamName, wicketsRemaining);
                 }
             }
             else
@@ -179,7 +178,7 @@ Invoke("PlayCheer", 2);
 	}
 
 	public void PlayCheer(){
-		cheerAudio[1] = AudioManager.Instance.PlaySoundLooping("sfx_crowd_cheer_03", "SFX"); ;	
+		cheerAudio[1] = AudioManager.Instance.PlaySoundLooping("sfx_crowd_cheer_03", "SFX");	
 	}
 	/// <summary>
 	/// Releases both cheer loops and cancels a pending second cheer, so it must run before leaving
