@@ -149,9 +149,6 @@ public class ScreenCoinToss : Screen
             // seconds, that takes about 1.8 seconds.
             if (counter > 20)
             {
-                // The profile is fetched here but not used in this branch.
-                ProfileManager profilemanager = ProfileManager.Instance;
-                Profile profile = profilemanager.Profile;
                 // The final face is random, and the player wins when it matches the call.
                 heads = Random.Range(0, 2) == 0;
                 if(heads)
