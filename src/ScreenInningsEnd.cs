@@ -23,8 +23,8 @@ public class ScreenInningsEnd : Screen
         
         ScreenManager.Instance.ScreenBackground.Enable();
 
-        ProfileManager interfaceManager = ProfileManager.Instance;
-        Profile        profile          = interfaceManager.Profile;
+        ProfileManager profileManager   = ProfileManager.Instance;
+        Profile        profile          = profileManager.Profile;
         MatchData      matchData        = profile.GetCurrentMatchData();
         TeamData       firstTeam        = matchData.TeamBattingFirst;
         TeamData       secondTeam       = matchData.GetOtherTeam(firstTeam);
