@@ -43,8 +43,8 @@ public class Batters : MonoBehaviour {
         var pm = ProfileManager.Instance;
         var profile = pm.Profile;
         var matchData = profile.GetCurrentMatchData();
-        var btData = matchData.BattingTeam;
-        int strikerIndex = btData.BatsmanAtCreaseIndex;
+        var battingTeam = matchData.BattingTeam;
+        int strikerIndex = battingTeam.BatsmanAtCreaseIndex;
         // With two batsmen the partner is the other slot: index 0 gives 1, index 1 gives 0. The
         // crease index must be 0 or 1 or the array lookup throws.
         int nonStrikerIndex = (strikerIndex + 1) % 2;
