@@ -93,19 +93,19 @@ public class ScreenBattingScoreCard : Screen
             // Assumes the batting team always has at least eleven players.
             PlayerData pd = battingTeam.Players [i];
 
-            string battingteamname    = battingTeam.GetPlayerName(i);
-            PlayerDatabase.Team.Player dBattingTeamPlayer = battingTeam.GetDatabasePlayer (i);
-            if (dBattingTeamPlayer.Captain == true)
+            string playerName         = battingTeam.GetPlayerName(i);
+            PlayerDatabase.Team.Player databasePlayer = battingTeam.GetDatabasePlayer (i);
+            if (databasePlayer.Captain == true)
             {
                 // Captains get " (c)" after their name, e.g. "Smith (c)".
-                battingteamname = string.Format("{0} (c)", battingteamname);
+                playerName = string.Format("{0} (c)", playerName);
             }
 
             if (pd.IsOut ())
             {
                 RowScoreBattingOut row = RowScoreBattingOut [i];
 
-                row.Name.text    = battingteamname;
+                row.Name.text    = playerName;
                 // Dismissal text goes entirely in the Bowler field as "lbw X" or "b X"; OutCause
                 // stays blank.
                 row.OutCause.text = string.Empty;
@@ -132,11 +132,11 @@ public class ScreenBattingScoreCard : Screen
                 // running.
                 if (md.EndOfInnings == false && battingTeam.PlayerIndexFacingBatsman == i)
                 {
-                    row.Name.text = string.Format ("{0}*", battingteamname);
+                    row.Name.text = string.Format ("{0}*", playerName);
                 }
                 else
                 {
-                    row.Name.text = battingteamname;
+                    row.Name.text = playerName;
                 }
 
                 // "NOT OUT" appears only once the innings has ended; during play the field stays
@@ -161,7 +161,7 @@ public class ScreenBattingScoreCard : Screen
             {
                 RowScoreBatting row = RowScoreBatting [i];
 
-                row.Name.text = battingteamname;
+                row.Name.text = playerName;
 
                 RowScoreBattingOut [i].Hide ();
                 RowScoreBattingCurrent [i].Hide ();
