@@ -37,8 +37,8 @@ public class PageGraphRunRate : MonoBehaviour
 
         // One bar per over, up to twenty overs; PlotBarGraph indexes this by over number, so a
         // match longer than twenty overs would run past the end.
-        teamBars = new Image[20];
-        for (int o = 0; o < 20; ++o)
+        teamBars = new Image[MatchData.MaxOvers];
+        for (int o = 0; o < MatchData.MaxOvers; ++o)
         {
             var prefabUIBar = Instantiate(PrefabRunRateBar);
             var teamBar = prefabUIBar.GetComponent<Image>();
@@ -127,7 +127,7 @@ public class PageGraphRunRate : MonoBehaviour
         }
 
         // Bars left from an earlier refresh with more overs have to be hidden.
-        for (; o < 20; ++o)
+        for (; o < MatchData.MaxOvers; ++o)
         {
             var bar = teamBars[o];
             bar.enabled = false;

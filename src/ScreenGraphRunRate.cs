@@ -45,8 +45,8 @@ public class ScreenGraphRunRate : Screen
             graphWicketObjects[o].GetComponent<UICircle>().enabled = false;
         }
 
-        teamBars = new Image[20];
-        for (int o = 0; o < 20; ++o)
+        teamBars = new Image[MatchData.MaxOvers];
+        for (int o = 0; o < MatchData.MaxOvers; ++o)
         {
             var prefabUIBar = Instantiate(PrefabRunRateBar);
             var teamBar = prefabUIBar.GetComponent<Image>();
@@ -133,7 +133,7 @@ public class ScreenGraphRunRate : Screen
         }
 
         // Hides bars left over from a longer earlier display.
-        for (; o < 20; ++o)
+        for (; o < MatchData.MaxOvers; ++o)
         {
             var bar = teamBars[o];
             bar.enabled = false;
