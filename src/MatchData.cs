@@ -427,18 +427,18 @@ public class MatchData
          inningsOverIndex = BowlingTeam.ValidBallsDelivered / 6;
       }
 
-      int bowlerBallsLimit;
+      int bowlerOversLimit;
       switch (MaxOversChosen) {
          case 0:
          case 1:
          case 2:
             // Short matches of up to 2 overs let each bowler deliver at most one over.
-            bowlerBallsLimit = 1;
+            bowlerOversLimit = 1;
             break;
          default:
             // Otherwise each bowler is limited to a fifth of the overs, e.g. 20 overs gives 4
             // overs, 24 balls.
-            bowlerBallsLimit = MaxOversChosen / 5;
+            bowlerOversLimit = MaxOversChosen / 5;
             break;
       }
 
@@ -467,7 +467,7 @@ public class MatchData
       if (inningsOverIndex != MaxOversChosen) {
          // A bowler who reached the limit, or the second over of the innings, brings in the next
          // bowler in bowling order.
-         if (bowlingPlayer.BallsDelivered == 6 * bowlerBallsLimit || inningsOverIndex == 1) {
+         if (bowlingPlayer.BallsDelivered == 6 * bowlerOversLimit || inningsOverIndex == 1) {
             BowlingTeam.GetNextBowler();
          }
       }
