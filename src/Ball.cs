@@ -61,15 +61,14 @@ public class Ball : MonoBehaviour
     /// </summary>
     public static bool PointPlaneTest(Vector3[] point, Vector3[] planePosition, Quaternion[] planeRotation)
     {
-        Vector3[] otherPlaneNormal = new Vector3[2] { planeRotation[0] * Vector3.forward, planeRotation[1] * Vector3.forward };
-        Vector3[] projectedPoint = new Vector3[2] { Math3d.ProjectPointOnPlane(otherPlaneNormal[0], planePosition[0], point[0]), Math3d.ProjectPointOnPlane(otherPlaneNormal[1], planePosition[1], point[1]) };
+        Vector3[] planeNormal = new Vector3[2] { planeRotation[0] * Vector3.forward, planeRotation[1] * Vector3.forward };
+        Vector3[] projectedPoint = new Vector3[2] { Math3d.ProjectPointOnPlane(planeNormal[0], planePosition[0], point[0]), Math3d.ProjectPointOnPlane(planeNormal[1], planePosition[1], point[1]) };
         Vector3[] pointToProjPoint = new Vector3[2] { projectedPoint[0] - point[0], projectedPoint[1] - point[1] };
-        float[] dot = new float[2] { Vector3.Dot(otherPlaneNormal[0], pointToProjPoint[0]), Vector3.Dot(otherPlaneNormal[1], pointToProjPoint[1]) };
+        float[] dot = new float[2] { Vector3.Dot(planeNormal[0], pointToProjPoint[0]), Vector3.Dot(planeNormal[1], pointToProjPoint[1]) };
 
         // Counts as a crossing when the point lies exactly on the plane now, or when it was in
         // front last step and is behind now.
-        bool pointBehind = dot[1] == 0f || dot[1] > 0f && dot[0] < 0f;
-        return pointBehind;
+        return dot[1] == 0f || dot[1] > 0f && dot[0] < 0f;
     }
 
     /// <summary>
@@ -83,13 +82,13 @@ public class Ball : MonoBehaviour
         contactTimeOut = 0f;
         contactPointOut = Vector3.zero;
         planeNormalOut = Vector3.zero;
-        pointVelocityOut = Vector3.zero; ;
+        pointVelocityOut = Vector3.zero;
         planeVelocityOut = Vector3.zero;
 
         for (int i = 0; i < stepCount; i++)
         {
             // For example, with stepCount 4 and i = 1, the slice runs from t 0.25 to 0.5.
-            float[] t = new float[2] { (float)i / (float)stepCount, (float)(i + 1) / (float)stepCount };
+            float[] t = new float[2] { (float)i / stepCount, (float)(i + 1) / stepCount };
 
             Vector3[] subPoint = new Vector3[2] { Vector3.Lerp(point[0], point[1], t[0]), Vector3.Lerp(point[0], point[1], t[1]) };
             Vector3[] subPlanePosition = new Vector3[2] { Vector3.Lerp(planePosition[0], planePosition[1], t[0]), Vector3.Lerp(planePosition[0], planePosition[1], t[1]) };
@@ -117,11 +116,11 @@ public class Ball : MonoBehaviour
     {
         contactPointOut = Vector3.zero;
         planeNormalOut = Vector3.zero;
-        pointVelocityOut = Vector3.zero; ;
+        pointVelocityOut = Vector3.zero;
         planeVelocityOut = Vector3.zero;
 
-        Vector3[] otherPlaneNormal = new Vector3[2] { planeRotation[0] * Vector3.forward, planeRotation[1] * Vector3.forward };
-        Vector3[] projectedPoint = new Vector3[2] { Math3d.ProjectPointOnPlane(otherPlaneNormal[0], planePosition[0], point[0]), Math3d.ProjectPointOnPlane(otherPlaneNormal[1], planePosition[1], point[1]) };
+        Vector3[] planeNormal = new Vector3[2] { planeRotation[0] * Vector3.forward, planeRotation[1] * Vector3.forward };
+        Vector3[] projectedPoint = new Vector3[2] { Math3d.ProjectPointOnPlane(planeNormal[0], planePosition[0], point[0]), Math3d.ProjectPointOnPlane(planeNormal[1], planePosition[1], point[1]) };
         Matrix4x4[] mtx = new Matrix4x4[2] { Matrix4x4.TRS(planePosition[0], planeRotation[0], Vector3.one), Matrix4x4.TRS(planePosition[1], planeRotation[1], Vector3.one) };
         Matrix4x4 inverse = mtx[1].inverse;
         Vector3 localPosition = inverse.MultiplyPoint(projectedPoint[1]);
@@ -136,7 +135,7 @@ public class Ball : MonoBehaviour
             // from it gives the plane's surface velocity at the contact.
             Vector3 lastContactPoint = mtx[0].MultiplyPoint(localPosition);
             contactPointOut = point[1];
-            planeNormalOut = otherPlaneNormal[1];
+            planeNormalOut = planeNormal[1];
             pointVelocityOut = (point[1] - point[0]) / deltaTime;
             planeVelocityOut = (projectedPoint[1] - lastContactPoint) / deltaTime;
 
@@ -253,8 +252,7 @@ public class Ball : MonoBehaviour
         PreviousTrajectoryTime = 0f;
         // Snaps to the start and clears the buffer so the first contact test does not span from
         // the old position.
-        Vector3 pos = CurrentTrajectory.GetPositionAt(0f);
-        transform.position = pos;
+        transform.position = CurrentTrajectory.GetPositionAt(0f);
         ResetPositionBuffer();
     }
 
@@ -277,9 +275,7 @@ public class Ball : MonoBehaviour
             PreviousTrajectoryTime = CurrentTrajectoryTime;
             CurrentTrajectoryTime += Time.deltaTime;
 
-            Vector3 pos = CurrentTrajectory.GetPositionAt(CurrentTrajectoryTime);
-
-            transform.position = pos;
+            transform.position = CurrentTrajectory.GetPositionAt(CurrentTrajectoryTime);
 
             UpdatePositionBuffer();
         }
@@ -364,9 +360,8 @@ public class Ball : MonoBehaviour
 
     void UpdatePositionBuffer()
     {
-        Vector3 pos = transform.position;
         Position[0] = Position[1];
-        Position[1] = pos;
+        Position[1] = transform.position;
     }
 
     public void ResetPositionBuffer()
