@@ -443,28 +443,28 @@ public class BallTrajectory : MonoBehaviour {
 
 	BounceInfo AddInitialSegment() {
 		BounceInfo bounceInfo = null;
-		Vector2 trajectory;
-		Vector2 position;
+		Vector2 origin;
+		Vector2 target;
 		Vector3 destination;
 
 		if ( TargetTransform ) {
-			position.x = TargetTransform.position.x;
-			position.y = TargetTransform.position.z;
+			target.x = TargetTransform.position.x;
+			target.y = TargetTransform.position.z;
 			destination = TargetTransform.position;
 		} else {
-			position.x = TargetPosition.x;
-			position.y = TargetPosition.z;
+			target.x = TargetPosition.x;
+			target.y = TargetPosition.z;
 			destination = TargetPosition;
 		}
 
-		trajectory.x = StartPosition.x;
-		trajectory.y = StartPosition.z;
+		origin.x = StartPosition.x;
+		origin.y = StartPosition.z;
 
 		// make the destination come out of the ground a touch so final bounce works
 		destination.y += BallRadius;
 
 		// calc the ball trajectory from the hold point to the target
-		float distance = Vector2.Distance ( trajectory, position );
+		float distance = Vector2.Distance ( origin, target );
 		float flightTime = CalcTime ( distance, Velocity );
 
 		// Positive when the ball starts above the raised target.
@@ -475,7 +475,7 @@ public class BallTrajectory : MonoBehaviour {
 
 		// calc incoming velocity for first bounce
 		float finalVelocity = CalcFinalVelocity ( initialVelocity,Gravity, flightTime );
-		Vector2 direction = position - trajectory;
+		Vector2 direction = target - origin;
 		direction.Normalize ( );
 
 		// The peak height above the launch point, offset to world height below.
@@ -489,10 +489,10 @@ public class BallTrajectory : MonoBehaviour {
 	Vector2 rotateByAngle(Vector2 v, float angle) {
 		var cosTheta = Mathf.Cos(angle);
 		var sinTheta = Mathf.Sin(angle);
-		var r = cosTheta*v.x-sinTheta*v.y;
-		var g = sinTheta*v.x+cosTheta*v.y;
-		v.x = r;
-		v.y = g;
+		var x = cosTheta*v.x-sinTheta*v.y;
+		var y = sinTheta*v.x+cosTheta*v.y;
+		v.x = x;
+		v.y = y;
 		return v;
 	}
 
@@ -606,14 +606,14 @@ public class BallTrajectory : MonoBehaviour {
 
 	public float GetTimeForCatchableHeight(float height) {
 		// backwards!
-		float speed = GetFirstBounceTime();
+		float time = GetFirstBounceTime();
 		float deltaTime = 0.01f;
-		while (speed>0) {
-			var pos = GetPositionAt(speed);
+		while (time>0) {
+			var pos = GetPositionAt(time);
 			if (pos.y>height) {
-				return speed;
+				return time;
 			}
-			speed -= deltaTime;
+			time -= deltaTime;
 		}
 		return -1;
 	}
