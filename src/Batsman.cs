@@ -147,22 +147,22 @@ public class Batsman : MonoBehaviour
 
 	private void BatsmanAnimationEvents_FootStepEvent(string type)
 	{
-		AudioManager audioManger = AudioManager.Instance;
+		AudioManager audioManager = AudioManager.Instance;
 
 		if (type == "light")
 		{
-			AudioSource footStepAudio = audioManger.PlaySoundRandomRandomPitchVolume("sfx_player_footstep_light_", 5);
-			audioManger.AudioAdjustVolume(footStepAudio, 0.25f);
+			AudioSource footStepAudio = audioManager.PlaySoundRandomRandomPitchVolume("sfx_player_footstep_light_", 5);
+			audioManager.AudioAdjustVolume(footStepAudio, 0.25f);
 		}
 		else if (type == "heavy")
 		{
-			AudioSource footStepAudio = audioManger.PlaySoundRandomRandomPitchVolume("sfx_player_footstep_heavy_", 5);
-			audioManger.AudioAdjustVolume(footStepAudio, 0.25f);
+			AudioSource footStepAudio = audioManager.PlaySoundRandomRandomPitchVolume("sfx_player_footstep_heavy_", 5);
+			audioManager.AudioAdjustVolume(footStepAudio, 0.25f);
 		}
 		else if (type == "scuff")
 		{
-			AudioSource footStepAudio = audioManger.PlaySoundRandomRandomPitchVolume("sfx_player_footscuff_", 3);
-			audioManger.AudioAdjustVolume(footStepAudio, 0.25f);
+			AudioSource footStepAudio = audioManager.PlaySoundRandomRandomPitchVolume("sfx_player_footscuff_", 3);
+			audioManager.AudioAdjustVolume(footStepAudio, 0.25f);
 		}
 	}
 
@@ -247,11 +247,11 @@ public class Batsman : MonoBehaviour
 					AnimationClip animationClip = Animator.GetCurrentAnimatorClipInfo(0)[0].clip;
 					
 					float duration = animationClip.length;
-					float framesE = duration * animationClip.frameRate;
+					float frameCount = duration * animationClip.frameRate;
 		
-					TriangulationData data2 = new TriangulationData() { StrokeName = battingStrokeData.LuaName, StrokeNameHash = battingStrokeData.NameHash, AverageLocalZ = averageLocalZ, AnimFrame = correctContactFrame, AnimDuration = duration, AnimFrameCount = framesE, Vertices = vertices.ToArray(), Triangles = triangles.ToArray() };
+					TriangulationData triangulationData = new TriangulationData() { StrokeName = battingStrokeData.LuaName, StrokeNameHash = battingStrokeData.NameHash, AverageLocalZ = averageLocalZ, AnimFrame = correctContactFrame, AnimDuration = duration, AnimFrameCount = frameCount, Vertices = vertices.ToArray(), Triangles = triangles.ToArray() };
 					
-					triangulationDataList[triangulationIndex] = data2;
+					triangulationDataList[triangulationIndex] = triangulationData;
 				}
 				
 				BatsmanStrokeTriangulationData.TriangulationData[HandIndex][strokeIndex] = triangulationDataList;
@@ -261,76 +261,76 @@ public class Batsman : MonoBehaviour
 
 	public void WriteTriangulationData()
 	{
-		string string2 = string.Empty;
+		string source = string.Empty;
 		
-		string2 += "using UnityEngine;\n";
-		string2 += "using System.Collections;\n";
-		string2 += "using System.Collections.Generic;\n";
-		string2 += "using Triangulator.Geometry;\n";
-		string2 += "public static class BatsmanStrokeTriangulationData\n";
-		string2 += "{\n";
-		string2 += "public static TriangulationData[][][] TriangulationData = new TriangulationData[][][]\n{\n";
+		source += "using UnityEngine;\n";
+		source += "using System.Collections;\n";
+		source += "using System.Collections.Generic;\n";
+		source += "using Triangulator.Geometry;\n";
+		source += "public static class BatsmanStrokeTriangulationData\n";
+		source += "{\n";
+		source += "public static TriangulationData[][][] TriangulationData = new TriangulationData[][][]\n{\n";
 		
 		for(int handIndex = 0; handIndex < BatsmanStrokeTriangulationData.TriangulationData.Length; ++handIndex)
 		{
-			TriangulationData[][] triangulationData = BatsmanStrokeTriangulationData.TriangulationData[handIndex];
+			TriangulationData[][] handTriangulationData = BatsmanStrokeTriangulationData.TriangulationData[handIndex];
 			
-			string2 +=  "new TriangulationData[][]\n{\n";
+			source +=  "new TriangulationData[][]\n{\n";
 			
-			for(int strokeIndex = 0; strokeIndex < triangulationData.Length; ++strokeIndex)
+			for(int strokeIndex = 0; strokeIndex < handTriangulationData.Length; ++strokeIndex)
 			{
-				TriangulationData[] triangulationData2 = BatsmanStrokeTriangulationData.TriangulationData[handIndex][strokeIndex];
+				TriangulationData[] strokeTriangulationData = BatsmanStrokeTriangulationData.TriangulationData[handIndex][strokeIndex];
 				
-				string2 +=  "new TriangulationData[3]\n{\n";
+				source +=  "new TriangulationData[3]\n{\n";
 				
-				for(int strokeIndex2 = 0; strokeIndex2 < triangulationData2.Length; ++strokeIndex2)
+				for(int timingIndex = 0; timingIndex < strokeTriangulationData.Length; ++timingIndex)
 				{
-					TriangulationData data = triangulationData2[strokeIndex2];
+					TriangulationData data = strokeTriangulationData[timingIndex];
 					
-					string2 +=  "new TriangulationData()\n{\n";
+					source +=  "new TriangulationData()\n{\n";
 					
-					string2 +=  "\t AnimDuration = " + data.AnimDuration + "f,\n";
-					string2 +=  "\t AnimFrame = " + data.AnimFrame + "f,\n";
-					string2 +=  "\t AnimFrameCount = " + data.AnimFrameCount + "f,\n";
-					string2 +=  "\t AverageLocalZ = " + data.AverageLocalZ + "f,\n";
-					string2 +=  "\t StrokeName = \"" + data.StrokeName + "\",\n";
-					string2 +=  "\t StrokeNameHash = " + data.StrokeNameHash + ",\n";			
+					source +=  "\t AnimDuration = " + data.AnimDuration + "f,\n";
+					source +=  "\t AnimFrame = " + data.AnimFrame + "f,\n";
+					source +=  "\t AnimFrameCount = " + data.AnimFrameCount + "f,\n";
+					source +=  "\t AverageLocalZ = " + data.AverageLocalZ + "f,\n";
+					source +=  "\t StrokeName = \"" + data.StrokeName + "\",\n";
+					source +=  "\t StrokeNameHash = " + data.StrokeNameHash + ",\n";			
 					
-					string2 += "\t Triangles = new Triangle[]\n{\n";
+					source += "\t Triangles = new Triangle[]\n{\n";
 					
 					for(int i = 0; i < data.Triangles.Length; i++)
 					{
 						int[] indices = data.Triangles[i].indices;
-						string2 += string.Format("\tnew Triangle() {{ indices = new int[3] {{ {0}, {1}, {2} }} }},\n", indices[0], indices[1], indices[2]);
+						source += string.Format("\tnew Triangle() {{ indices = new int[3] {{ {0}, {1}, {2} }} }},\n", indices[0], indices[1], indices[2]);
 					}
 					
-					string2 += "},\n";
+					source += "},\n";
 					
-					string2 += "\t Vertices = new Vector2[]\n{\n";
+					source += "\t Vertices = new Vector2[]\n{\n";
 					
 					for(int i = 0; i < data.Vertices.Length; i++)
 					{
 						Vector2 d = data.Vertices[i];
-						string2 += string.Format("\tnew Vector2({0}f, {1}f),\n", d.x, d.y);
+						source += string.Format("\tnew Vector2({0}f, {1}f),\n", d.x, d.y);
 					}
 					
-					string2 += "},\n";
+					source += "},\n";
 		
-					string2 += "},\n";
+					source += "},\n";
 				}
 				
-				string2 += "},\n";
+				source += "},\n";
 			}
 			
-			string2 += "},\n";
+			source += "},\n";
 		}
 		
-		string2 += "};\n";
-		string2 += "}\n";
+		source += "};\n";
+		source += "}\n";
 		
 		// This overwrites a C# source file holding the baked table. It is only reached from the
 		// context menu action below.
-		System.IO.File.WriteAllText("E:\\BatsmanStrokeTriangulationData.cs", string2);
+		System.IO.File.WriteAllText("E:\\BatsmanStrokeTriangulationData.cs", source);
 	}
 
 	[ContextMenu("Save Triangulation Data")]
@@ -781,7 +781,7 @@ public class Batsman : MonoBehaviour
 			fastBallTime = 0.245f;
 		}
 		
-		float pichedDistanceFromMemory = 0.0f;
+		float pitchedDistanceFromMemory = 0.0f;
 		float powerDifferenceFromMemory = 0.0f;
 		bool memoryValid = false;
 		
@@ -790,7 +790,7 @@ public class Batsman : MonoBehaviour
 		
 		if(memoryAI.GetAssumedPositionAndPower(out assumedPosition, out assumedPower) == true)
 		{
-			pichedDistanceFromMemory = Vector3.Distance(assumedPosition, fielderBowler.targetPosition);
+			pitchedDistanceFromMemory = Vector3.Distance(assumedPosition, fielderBowler.targetPosition);
 			powerDifferenceFromMemory = fielderBowler.NormalizedSwipeSpeedOfDelivery - assumedPower;
 			memoryValid = true;
 		}
@@ -808,7 +808,7 @@ public class Batsman : MonoBehaviour
 		if(memoryValid)
 		{
 			float absPowerDifferenceFromMemory = Mathf.Clamp(Mathf.Abs(powerDifferenceFromMemory), 0.0f, 1.0f);
-			float normalizedPitchDistance = Mathf.Clamp(pichedDistanceFromMemory * 0.5f, 0.0f, 1.0f);
+			float normalizedPitchDistance = Mathf.Clamp(pitchedDistanceFromMemory * 0.5f, 0.0f, 1.0f);
 			
 			// A delivery that differs from the average of the last four deliveries raises
 			// clumsiness. Each difference is normalised: power difference up to 1, and pitch
@@ -1035,15 +1035,15 @@ public class Batsman : MonoBehaviour
 						float closestRadius2 = float.MaxValue;
 						BattingStroke bestStroke2 = new BattingStroke();
 						
-						for(int triangleIndex2 = 0; triangleIndex2 < triangles.Length; ++triangleIndex2)
+						for(int triangleIndex = 0; triangleIndex < triangles.Length; ++triangleIndex)
 						{
-							Triangle triangle = triangles[triangleIndex2];
+							Triangle triangle = triangles[triangleIndex];
 							
 							float[] weights;
 							Vector2 animationParamsXY;
-							float animationParamsO;
+							float distanceOutside;
 							
-							bool animationParamsValid = TestTriangle(ballPositionInstanceSpace, triangle, vertices, out weights, out animationParamsXY, out animationParamsO );
+							bool animationParamsValid = TestTriangle(ballPositionInstanceSpace, triangle, vertices, out weights, out animationParamsXY, out distanceOutside );
 							
 							if(animationParamsValid)
 							{
@@ -1091,7 +1091,7 @@ public class Batsman : MonoBehaviour
 							}
 							else
 							{
-								if(animationParamsO < closestRadius2)
+								if(distanceOutside < closestRadius2)
 								{
 									//find closest stroke
 									
@@ -1107,7 +1107,7 @@ public class Batsman : MonoBehaviour
 									};
 									
 									bestStroke2 = battingStroke;
-									closestRadius2 = animationParamsO;	
+									closestRadius2 = distanceOutside;	
 								}
 							}
 						}
@@ -1155,8 +1155,7 @@ public class Batsman : MonoBehaviour
 					CanHitBall = false;
 				}
 				
-				float ctt = Ball.CurrentTrajectoryTime;
-				float mainTimeOfImpact = ctt + chosenStroke.TimeToIntercept;
+				float mainTimeOfImpact = Ball.CurrentTrajectoryTime + chosenStroke.TimeToIntercept;
 				
 				Vector3 mainBallPositionWorldSpace = ballTrajectory.GetPositionAt(mainTimeOfImpact);
 				
@@ -1265,15 +1264,15 @@ public class Batsman : MonoBehaviour
 						float closestRadius2 = float.MaxValue;
 						BattingStroke bestStroke2 = new BattingStroke();
 						
-						for(int triangleIndex2 = 0; triangleIndex2 < triangles.Length; ++triangleIndex2)
+						for(int triangleIndex = 0; triangleIndex < triangles.Length; ++triangleIndex)
 						{
-							Triangle triangle = triangles[triangleIndex2];
+							Triangle triangle = triangles[triangleIndex];
 							
 							float[] weights;
 							Vector2 animationParamsXY;
-							float animationParamsO;
+							float distanceOutside;
 							
-							bool animationParamsValid = TestTriangle(ballPositionInstanceSpace, triangle, vertices, out weights, out animationParamsXY, out animationParamsO );
+							bool animationParamsValid = TestTriangle(ballPositionInstanceSpace, triangle, vertices, out weights, out animationParamsXY, out distanceOutside );
 							
 							if(animationParamsValid)
 							{
@@ -1318,7 +1317,7 @@ public class Batsman : MonoBehaviour
 							}
 							else
 							{
-								if(animationParamsO < closestRadius2)
+								if(distanceOutside < closestRadius2)
 								{
 									//find closest stroke
 									
@@ -1334,7 +1333,7 @@ public class Batsman : MonoBehaviour
 									};
 									
 									bestStroke2 = battingStroke;
-									closestRadius2 = animationParamsO;	
+									closestRadius2 = distanceOutside;	
 								}
 							}
 						}
@@ -1380,8 +1379,7 @@ public class Batsman : MonoBehaviour
 					CanHitBall = false;
 				}
 				
-				float ctt = Ball.CurrentTrajectoryTime;
-				float mainTimeOfImpact = ctt + chosenStroke.TimeToIntercept;
+				float mainTimeOfImpact = Ball.CurrentTrajectoryTime + chosenStroke.TimeToIntercept;
 				
 				Vector3 mainBallPositionWorldSpace = ballTrajectory.GetPositionAt(mainTimeOfImpact);
 				
@@ -1431,9 +1429,7 @@ public class Batsman : MonoBehaviour
 		
 		Barycentric(point, trianglePoints, out weights);
 			
-		bool inside = GetAnimationParams(point, weights, triangle, vertices, out animationXY, out distanceOutside);
-		
-		return inside;
+		return GetAnimationParams(point, weights, triangle, vertices, out animationXY, out distanceOutside);
 	}
 
 	private bool CalculateAnimationParams(Vector2 point, Triangle[] triangles, Vector2[] trianglePoints, out Vector2 animationParams, out int index)
@@ -1448,9 +1444,9 @@ public class Batsman : MonoBehaviour
 			
 			float[] weights;
 			Vector2 animationParamsXY;
-			float animationParamsO;
+			float distanceOutside;
 			
-			bool animationParamsValid = TestTriangle(point, triangle, trianglePoints, out weights, out animationParamsXY, out animationParamsO );
+			bool animationParamsValid = TestTriangle(point, triangle, trianglePoints, out weights, out animationParamsXY, out distanceOutside );
 			
 			if(animationParamsValid)
 			{
@@ -1460,9 +1456,9 @@ public class Batsman : MonoBehaviour
 			}
 			else
 			{
-				if(animationParamsO < outsideRadius)
+				if(distanceOutside < outsideRadius)
 				{
-					outsideRadius = animationParamsO;
+					outsideRadius = distanceOutside;
 					animationParams = animationParamsXY;
 					index = triangleIndex;
 				}
@@ -1487,11 +1483,11 @@ public class Batsman : MonoBehaviour
 
 		// This is the time in seconds from the start of the clip to the contact frame. Example:
 		// Duration 1.2 s with contact at frame 18 of 36 gives 0.6 s.
-		float intialSpeed = stroke.Duration * (stroke.Frame / stroke.FrameCount);
+		float timeToContact = stroke.Duration * (stroke.Frame / stroke.FrameCount);
 		
 		// This is the playback speed needed for contact to coincide with the ball's arrival. For
 		// example, 0.6 s of clip against 0.4 s to intercept needs speed 1.5.
-		animationSpeedRequired = intialSpeed / stroke.TimeToIntercept; // required speed for ball
+		animationSpeedRequired = timeToContact / stroke.TimeToIntercept; // required speed for ball
 		
 		// Below 0.9 the stroke would have to play too slowly. The stroke is rejected, and the
 		// speed is clamped so it can still be used as a closest fallback.
@@ -1513,10 +1509,10 @@ public class Batsman : MonoBehaviour
 		// and the skip is expressed as a fraction of the clip's length at 1.75x.
 		animationSpeed = 1.75f;
 		
-		float intialSpeed2 = intialSpeed / 1.75f;	
-		float intialSpeed3 = intialSpeed2 - stroke.TimeToIntercept;
-		float initialDuration = stroke.Duration / 1.75f;
-		normalizedStartTime = intialSpeed3 / initialDuration; 
+		float fastTimeToContact = timeToContact / 1.75f;	
+		float timeToSkip = fastTimeToContact - stroke.TimeToIntercept;
+		float fastDuration = stroke.Duration / 1.75f;
+		normalizedStartTime = timeToSkip / fastDuration; 
 			
 		// Human strokes may skip at most 25% of the clip, while AI strokes may skip none. Beyond
 		// that limit the stroke is rejected and the start time is clamped.
@@ -1685,12 +1681,12 @@ public class Batsman : MonoBehaviour
 		}
 		else // overspeed
 		{
-			const float batting = 0.794702f;
+			const float BattingCodeScale = 0.794702f;
 			
 			// Overspeed past 1.0 scales by 1 / 0.794702, so the maximum code bonus adds a full
 			// range. Example: normalized 1.5 with a bonus of 0.63 gives roughly 0.63 * 30 + 40 =
 			// 58.9.
-			float normalizedCodePower = (currentNormalizedSwipeSpeed - 1.0f) * (1.0f / batting);
+			float normalizedCodePower = (currentNormalizedSwipeSpeed - 1.0f) * (1.0f / BattingCodeScale);
 			
 			swipeSpeed = MaxBallHitSpeed + normalizedCodePower * (MaxBallHitSpeed - MinBallHitSpeed);
 		}
@@ -1755,10 +1751,10 @@ public class Batsman : MonoBehaviour
 			{
 				// HitEffects is indexed by the effect enum minus one, so its order must match the
 				// Effect values after None.
-				ParticleSystem ball = HitEffects[(int)ballEffect - 1];
-				ball.transform.position = ballPosition;
-				ball.transform.forward = velocity.normalized;
-				ball.Play();
+				ParticleSystem hitEffect = HitEffects[(int)ballEffect - 1];
+				hitEffect.transform.position = ballPosition;
+				hitEffect.transform.forward = velocity.normalized;
+				hitEffect.Play();
 			}
 		}
 
@@ -1920,15 +1916,15 @@ public class Batsman : MonoBehaviour
 		Animator.transform.localRotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
 		Animator.Play(ConvertAnimationForHand("WalkOn"));
 
-		AudioSource walkOnRound =  AudioManager.Instance.PlaySound("sfx_crowd_applause_01", "SFX");
-		AudioManager.Instance.AudioAdjustVolume(walkOnRound, 0.5f);
+		AudioSource applause =  AudioManager.Instance.PlaySound("sfx_crowd_applause_01", "SFX");
+		AudioManager.Instance.AudioAdjustVolume(applause, 0.5f);
 
-		AudioSource walkOnRound2 = AudioManager.Instance.PlaySound("sfx_crowd_cheer_01", "SFX");
+		AudioSource cheer = AudioManager.Instance.PlaySound("sfx_crowd_cheer_01", "SFX");
 
-		if(walkOnRound2 != null)
+		if(cheer != null)
 		{	
-			walkOnRound2.pitch *= Random.Range(0.8f, 1.2f);
-			walkOnRound2.volume = 0.7f;
+			cheer.pitch *= Random.Range(0.8f, 1.2f);
+			cheer.volume = 0.7f;
 		}
 	}
 
