@@ -748,7 +748,7 @@ public class Batsman : MonoBehaviour
 			// Having more wickets than balls remaining allows more risk. For example, 8 wickets
 			// with 100 balls left is 0.08, which maps to 0.6. During the first three balls faced
 			// this is scaled down to as little as 25%.
-			float risk = (float)wicketsRemaining / (float)deliveriesRemaining;
+			float risk = (float)wicketsRemaining / deliveriesRemaining;
 			
 			risk = Mathf.Clamp(risk, expectedWicketsPerDeliverySafe, expectedWicketsPerDeliveryRisky);
 			
@@ -904,7 +904,7 @@ public class Batsman : MonoBehaviour
 			Vector2 strokeDirection = Random.insideUnitCircle.normalized;
 			float minAngleToFielder = float.MaxValue;
 
-			for (int i = 0; i < 11; ++i)
+			for (int i = 0; i < Fielders.MaxFielders; ++i)
 			{
 				Fielder fielder = fielders.fielders[i];
 				
@@ -1628,7 +1628,7 @@ public class Batsman : MonoBehaviour
 			// Vertex index k encodes the sample grid that was baked in ReadTriangulationData: X =
 			// -1 + k / 3 and Y = 0.5 * (k % 3). For example, k = 5 gives X = 0 and Y = 1.0. This
 			// relies on the triangulator keeping the input vertex order.
-			animationXY += weights[i] * new Vector2((float)(-1 + triangle.indices[i] / 3), 0.5f * (triangle.indices[i] % 3));
+			animationXY += weights[i] * new Vector2(-1 + triangle.indices[i] / 3, 0.5f * (triangle.indices[i] % 3));
 		}
 		
 		return result;	
@@ -1815,7 +1815,7 @@ public class Batsman : MonoBehaviour
 		Trajectory.TargetPosition = target;
 		Trajectory.Velocity = horizontalVelocity.magnitude;
 		Trajectory.Gravity = -Physics.gravity.y;
-		Trajectory.BallRadius = 0.035f;
+		Trajectory.BallRadius = Ball.Radius;
 		Trajectory.Restitution = 0.5f;
 		Trajectory.RollDeceleration = -6.0f;
 		Trajectory.CurveStrength = 0.0f;
@@ -1857,7 +1857,7 @@ public class Batsman : MonoBehaviour
 		}
 		else
 		{
-			physicalSwipeSpeed = Mathf.Max(physicalSwipeSpeed - MaxBallHitSpeed * Time.deltaTime, 0.0f);
+			physicalSwipeSpeed = Mathf.Max(physicalSwipeSpeed - 40.0f * Time.deltaTime, 0.0f);
 		}
 		
 		UpdatePowerBar();
@@ -1879,7 +1879,7 @@ public class Batsman : MonoBehaviour
 		nonStrikerZ = -strikerZ;
 
 		transform.position = new Vector3(0.0f, 0.0f, Striker ? strikerZ : nonStrikerZ);
-		transform.forward = Vector3.forward * (float)bowlingEndIndex * (Striker ? 1.0f : -1.0f);
+		transform.forward = Vector3.forward * bowlingEndIndex * (Striker ? 1.0f : -1.0f);
 
 		float boxOffset = 0.0f;
 
@@ -1887,7 +1887,7 @@ public class Batsman : MonoBehaviour
 		{
 			// The striker is moved 0.25 sideways, with the side depending on the batting hand. The
 			// non-striker moves 2.5 to the side opposite the bowler's hand.
-			boxOffset = ((float)(HandIndex) * 2.0f - 1.0f) * 0.25f;
+			boxOffset = (HandIndex * 2.0f - 1.0f) * 0.25f;
 		}
 		else
 		{
@@ -2043,7 +2043,7 @@ public class Batsman : MonoBehaviour
 			Matrix4x4 previousLocalToWorld = previousHandsCapsuleMatrices[i];
 			Matrix4x4 localToWorld = capsule.transform.localToWorldMatrix;
 
-			handsCollision = Math3d.FindCollisions(0.035f, previousBallPosition, ballPosition, capsule.radius, capsule.height, previousLocalToWorld, localToWorld, out collisionResult);
+			handsCollision = Math3d.FindCollisions(Ball.Radius, previousBallPosition, ballPosition, capsule.radius, capsule.height, previousLocalToWorld, localToWorld, out collisionResult);
 
 			// The previous matrices are stored every frame so the next test sweeps the capsules'
 			// motion. A collision stops this, leaving the later capsules' matrices out of date.
@@ -2069,7 +2069,7 @@ public class Batsman : MonoBehaviour
 				Matrix4x4 previousLocalToWorld = previousCapsuleMatrices[i];
 				Matrix4x4 localToWorld = capsule.transform.localToWorldMatrix;
 
-				collision = Math3d.FindCollisions(0.035f, previousBallPosition, ballPosition, capsule.radius, capsule.height, previousLocalToWorld, localToWorld, out collisionResult);
+				collision = Math3d.FindCollisions(Ball.Radius, previousBallPosition, ballPosition, capsule.radius, capsule.height, previousLocalToWorld, localToWorld, out collisionResult);
 
 				previousCapsuleMatrices[i] = localToWorld;
 
