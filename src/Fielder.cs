@@ -340,9 +340,8 @@ public class Fielder : MonoBehaviour
 		Vector3 stumpsPosition = battingStumps.transform.position;
 		targetAreaCenter = new Vector3(stumpsPosition.x, 0.0f, stumpsPosition.z);
 		targetAreaCenter -= transform.forward * (targetAreaExtent.z + 1.0f);
-		// The area is moved sideways toward the striker's side by a small offset that reuses the
-		// 0.15 constant.
-		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * fielderPickupCloseAndQuickTime : battingStumps.transform.right * fielderPickupCloseAndQuickTime;
+		// The area is moved sideways toward the striker's side by a small offset of 0.15.
+		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * 0.15f : battingStumps.transform.right * 0.15f;
 		TargetArea.position = targetAreaCenter + Vector3.up * 0.0001f;
 		TargetArea.localScale = 2.0f * targetAreaExtent;
 
@@ -392,7 +391,7 @@ public class Fielder : MonoBehaviour
 
 				// Once the finger has moved more than 10 pixels from where it first touched down,
 				// the delivery length guide fades in.
-				if (Vector3.Magnitude(mousePosition - mouseInitialPosition) > MaxSpinAngle)
+				if (Vector3.Magnitude(mousePosition - mouseInitialPosition) > 10.0f)
 				{
 					if (!sceneGameplay.deliveryLengthOn)
 					{
@@ -457,7 +456,7 @@ public class Fielder : MonoBehaviour
 		targetAreaCenter = new Vector3(stumpsPosition.x, 0.0f, stumpsPosition.z); 
 		targetAreaCenter -= transform.forward * targetAreaExtent.z;
 		
-		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * fielderPickupCloseAndQuickTime : battingStumps.transform.right * fielderPickupCloseAndQuickTime;
+		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * 0.15f : battingStumps.transform.right * 0.15f;
 
 		ScreenHUD screenHUD = sceneGameplay.ScreenHUD;
 		screenHUD.PreDeliveryReset();
@@ -525,9 +524,8 @@ public class Fielder : MonoBehaviour
 			{
 				Vector3 ballPosition = Ball.Position[1];
 				Vector3 fielderThrowDirection = new Vector3(Random.Range(-1.0f, 1.0f), 0.0f, Random.Range(-1.0f, 1.0f)).normalized;
-				// A random distance of 1.5 to 2.5 m is used, the lower bound reusing an animation
-				// length constant.
-				Vector3 targetPosition = Animator.transform.position + Random.Range(fielderCatchHighAnimationEndTime, 2.5f) * fielderThrowDirection;
+				// A random distance of 1.5 to 2.5 m is used.
+				Vector3 targetPosition = Animator.transform.position + Random.Range(1.5f, 2.5f) * fielderThrowDirection;
 				float initialVelocity = 0.5f;
 				
 				Trajectory.StartPosition = ballPosition;
@@ -1166,7 +1164,7 @@ public class Fielder : MonoBehaviour
 		{
 			// With input disabled the stored speed drops linearly by 40 per second and stops at
 			// zero, e.g. 12 in/s reaches zero after 0.3 s.
-			physicalSwipeSpeed = Mathf.Max(physicalSwipeSpeed - MaxBowlingSpeed * Time.deltaTime, 0.0f);
+			physicalSwipeSpeed = Mathf.Max(physicalSwipeSpeed - 40.0f * Time.deltaTime, 0.0f);
 		}
 
 		UpdatePowerBar();
@@ -1344,9 +1342,8 @@ public class Fielder : MonoBehaviour
 			slopeAngle = -slopeAngle;
 		}
 
-		// The pitch is limited to between 40 degrees down and 10 degrees up, reusing MaxSpinAngle
-		// for the upper limit.
-		slopeAngle = Mathf.Clamp(slopeAngle, -40.0f, MaxSpinAngle);
+		// The pitch is limited to between 40 degrees down and 10 degrees up.
+		slopeAngle = Mathf.Clamp(slopeAngle, -40.0f, 10.0f);
 		Quaternion slopeRotation = Quaternion.AngleAxis(-slopeAngle, sceneGameplay.GameCamera.transform.right);
 		direction = slopeRotation * groundPlaneDirection;
 
