@@ -615,27 +615,27 @@ public class Fielder : MonoBehaviour
 			float catchPositionZTime = ballTrajectory.GetTimeAtZ(Animator.transform.position.z);
 			Vector3 catchPosition = ballTrajectory.GetPositionAt(catchPositionZTime);
 			Vector3 catchPositionXZ = new Vector3(catchPosition.x, 0.0f, catchPosition.z);
-			CatchAnimationParameters t_CatchAnimationParameters = new CatchAnimationParameters();
-			bool t_CatchPossible = sceneGameplay.Fielders.GetCatchAnimationParameters(this, ballTrajectory, catchPositionZTime, catchPosition, KeeperStrafeSpeed, ref t_CatchAnimationParameters, false, true);
-			Fielders.InterceptType t_InterceptType;
+			CatchAnimationParameters catchAnimationParameters = new CatchAnimationParameters();
+			bool catchPossible = sceneGameplay.Fielders.GetCatchAnimationParameters(this, ballTrajectory, catchPositionZTime, catchPosition, KeeperStrafeSpeed, ref catchAnimationParameters, false, true);
+			Fielders.InterceptType interceptType;
 
 			// Catch?
-			if (t_CatchPossible && t_CatchAnimationParameters.runSpeed <= 8.1756f)
+			if (catchPossible && catchAnimationParameters.runSpeed <= 8.1756f)
 			{
-				t_InterceptType = Fielders.InterceptType.Intercept;
+				interceptType = Fielders.InterceptType.Intercept;
 			} // Not far away from catch?
 			else
 			{
 				Vector3 animatorPosition = Animator.transform.position;
 				Vector3 currentFielderPosition = new Vector3(animatorPosition.x, 0.0f, animatorPosition.z);
-				t_CatchAnimationParameters.fieldPositionToRunTo = currentFielderPosition + 2.0f * (catchPositionXZ - currentFielderPosition).normalized;
-				t_CatchAnimationParameters.fielderRunDuration = 1.0f;
-				t_CatchAnimationParameters.runSpeed = 2.0f;
-				t_InterceptType = Fielders.InterceptType.Chase;
+				catchAnimationParameters.fieldPositionToRunTo = currentFielderPosition + 2.0f * (catchPositionXZ - currentFielderPosition).normalized;
+				catchAnimationParameters.fielderRunDuration = 1.0f;
+				catchAnimationParameters.runSpeed = 2.0f;
+				interceptType = Fielders.InterceptType.Chase;
 			}
 
-			CatchAnimationParameters = t_CatchAnimationParameters;
-			Intercept(t_InterceptType, true);
+			CatchAnimationParameters = catchAnimationParameters;
+			Intercept(interceptType, true);
 		}
 	}
 
@@ -1079,12 +1079,12 @@ public class Fielder : MonoBehaviour
 	bool DetectWide()
 	{
 		Batsman striker = sceneGameplay.Batters.Striker;
-		Transform striker_AnimatorTransform = striker.Animator.transform;
+		Transform strikerAnimatorTransform = striker.Animator.transform;
 		Stumps stumps = sceneGameplay.Stumps[sceneGameplay.BattingEnd];
 		Vector3 ballPosition = Ball.Position[1];
 		Vector3 ballPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(ballPosition);
 
-		Vector3 strikerPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(striker_AnimatorTransform.position);
+		Vector3 strikerPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(strikerAnimatorTransform.position);
 		Vector3 leftFootPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(striker.LeftFootBone.position);
 		Vector3 rightFootPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(striker.RightFootBone.position);
 
@@ -1381,8 +1381,8 @@ public class Fielder : MonoBehaviour
 
 		// 114.59156 is 2 * 180/pi, which turns the half-angle in radians into a full angle in
 		// degrees; the result is made vertical and clamped to 1–50 degrees.
-		float fieldOfView2_ = 114.59156f * (Mathf.Atan(0.5f * frustumPlaneorigWidth / dist));
-		float fieldOfView = fieldOfView2_ / camera.aspect;
+		float horizontalFieldOfView = 114.59156f * (Mathf.Atan(0.5f * frustumPlaneorigWidth / dist));
+		float fieldOfView = horizontalFieldOfView / camera.aspect;
 		fieldOfView = Mathf.Clamp(fieldOfView, 1.0f, 50.0f);
 
 		if (instant)
@@ -1677,8 +1677,8 @@ public class Fielder : MonoBehaviour
 				float scale = desiredSpeed / clampedSpeed;
 					
 				// Determine strafe direction
-				Matrix4x4 localToWorld = Animator.transform.worldToLocalMatrix;
-				Vector3 localInterceptPosition = localToWorld.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
+				Matrix4x4 worldToLocal = Animator.transform.worldToLocalMatrix;
+				Vector3 localInterceptPosition = worldToLocal.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
 
 				if (localInterceptPosition.x >= 0.0f)
 				{
@@ -1769,8 +1769,8 @@ public class Fielder : MonoBehaviour
 				Animator.speed = runSpeed / KeeperStrafeSpeed;
 				
 				// Determine strafe direction
-				Matrix4x4 localToWorld = Animator.transform.worldToLocalMatrix;
-				Vector3 localInterceptPosition = localToWorld.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
+				Matrix4x4 worldToLocal = Animator.transform.worldToLocalMatrix;
+				Vector3 localInterceptPosition = worldToLocal.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
 
 				if (localInterceptPosition.x >= 0.0f)
 				{
