@@ -532,7 +532,7 @@ public class Fielder : MonoBehaviour
 				Trajectory.TargetPosition = targetPosition;
 				Trajectory.Velocity = initialVelocity;
 				Trajectory.Gravity = -Physics.gravity.y;
-				Trajectory.BallRadius = 0.035f;
+				Trajectory.BallRadius = Ball.Radius;
 				Trajectory.Restitution = 0.2f;
 				Trajectory.FirstBounceAngle = 0.0f;
 				Trajectory.CurveStrength = 0.0f;
@@ -844,7 +844,7 @@ public class Fielder : MonoBehaviour
 		// finger's movement, not from where it touched.
 		mousePositionOffset = (Vector2)targetPositionScreenSpace - mousePosition;
 
-		Vector3 mousePositionDpi = (Vector3)(mousePosition / dpi);
+		Vector3 mousePositionDpi = mousePosition / dpi;
 		initialPhysicalMousePosition = mousePositionDpi;
 		previousPhysicalMousePosition = mousePositionDpi;
 
@@ -1127,7 +1127,7 @@ public class Fielder : MonoBehaviour
 		Vector2 mouseDeltaSinceTouchDown = mousePosition - initialMousePosition;
 		Camera camera = Camera.main;
 		Vector3 targetPositionOnScreen = camera.WorldToScreenPoint(targetPosition);
-		Vector3 newMousePositionOnScreen = (Vector3)((Vector2)targetPositionOnScreen + mouseDeltaSinceTouchDown);
+		Vector3 newMousePositionOnScreen = (Vector2)targetPositionOnScreen + mouseDeltaSinceTouchDown;
 		Ray screenRay = camera.ScreenPointToRay(newMousePositionOnScreen);
 
 		// Calculate touching point
@@ -1189,7 +1189,7 @@ public class Fielder : MonoBehaviour
 		Trajectory.Velocity = groundVelocity;
 
 		Trajectory.Gravity = -Physics.gravity.y;
-		Trajectory.BallRadius = 0.035f;
+		Trajectory.BallRadius = Ball.Radius;
 		Trajectory.Restitution = 0.5f;
 		Trajectory.FirstBounceAngle = bounceAngle;
 		Trajectory.CurveStrength = curveStrength;
@@ -1255,11 +1255,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(position, direction, 5.6f);
+			sceneGameplay.GameCamera.Teleport(position, direction, GameCamera.BowlingFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(position, direction, 5.0f, 5.6f);
+			sceneGameplay.GameCamera.UpdateTransform(position, direction, 5.0f, GameCamera.BowlingFov);
 		}
 	}
 
@@ -1410,11 +1410,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, 3.0f);
+			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, GameCamera.BatsmanFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.0f, 3.0f);
+			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.0f, GameCamera.BatsmanFov);
 		}
 	}
 
@@ -1433,11 +1433,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, 4.0f);
+			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, GameCamera.LBWFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.5f, 4.0f);
+			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.5f, GameCamera.LBWFov);
 		}
 	}
 
@@ -1506,11 +1506,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, 2.5f);
+			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, GameCamera.KeeperFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 2.0f, 2.5f);
+			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 2.0f, GameCamera.KeeperFov);
 		}
 	}
 
