@@ -187,8 +187,7 @@ public class Fielders : MonoBehaviour
 			Vector3 breakBoundaryPos = new Vector3(position.x, 0f, position.z);
 
 			fielder = GetClosestFielder(breakBoundaryPos);
-			// 7.3 is the running speed used in every run-time estimate in this class.
-			float fastestFielderRunTime = Vector3.Distance(fielder.Animator.transform.position, breakBoundaryPos) / 7.3f;
+			float fastestFielderRunTime = Vector3.Distance(fielder.Animator.transform.position, breakBoundaryPos) / Fielder.FielderRunSpeed;
 
 			bool canBallBeCaughtAtBoundary = position.y <= CatchPositions[2][1].y;      // highest catching point
 			// Half a second of slack allows the fielder to be a little late and still try for a
@@ -210,7 +209,7 @@ public class Fielders : MonoBehaviour
 				{
 					catchAnimationParameters.fielderRunDuration = Mathf.Min(ballTime, fastestFielderRunTime);
 					catchAnimationParameters.fieldPositionToRunTo = breakBoundaryPos;
-					catchAnimationParameters.runSpeed = 7.3f;
+					catchAnimationParameters.runSpeed = Fielder.FielderRunSpeed;
 
 					fielder.CatchAnimationParameters = catchAnimationParameters;
 					fielder.Intercept(InterceptType.Chase, false);
@@ -222,7 +221,7 @@ public class Fielders : MonoBehaviour
 				CatchAnimationParameters catchAnimationParameters = new CatchAnimationParameters();
 				catchAnimationParameters.fielderRunDuration = Mathf.Min(ballTime, fastestFielderRunTime);
 				catchAnimationParameters.fieldPositionToRunTo = breakBoundaryPos;
-				catchAnimationParameters.runSpeed = 7.3f;
+				catchAnimationParameters.runSpeed = Fielder.FielderRunSpeed;
 
 				fielder.CatchAnimationParameters = catchAnimationParameters;
 				fielder.Intercept(InterceptType.Chase, false);
@@ -291,7 +290,7 @@ public class Fielders : MonoBehaviour
 
 					Vector3 fielderPos = fielder.Animator.transform.position;
 					Vector3 fielderGround = new Vector3(fielderPos.x, 0f, fielderPos.z);
-					float fielderRunTimeNeeded = Vector3.Distance(ballGround, fielderGround) / 7.3f;      // Time to run from fielder to ball position
+					float fielderRunTimeNeeded = Vector3.Distance(ballGround, fielderGround) / Fielder.FielderRunSpeed;      // Time to run from fielder to ball position
 					// The 0.4 s allows for a slower start, and the 1 s lets a fielder be up to a
 					// second late before being skipped.
 					float fielderRunTimeNeededAssumingSlowerPace = fielderRunTimeNeeded + 0.4f;
@@ -315,7 +314,7 @@ public class Fielders : MonoBehaviour
 					}
 
 					CatchAnimationParameters catchAnimParams = new CatchAnimationParameters();
-					if (GetCatchAnimationParameters(fielder, ballTrajectory, ballTime, ballPosition, 7.3f, ref catchAnimParams, normalizedTime == 1f))
+					if (GetCatchAnimationParameters(fielder, ballTrajectory, ballTime, ballPosition, Fielder.FielderRunSpeed, ref catchAnimParams, normalizedTime == 1f))
 					{
 						// The fielder with the earliest intercept wins, and ties keep the one
 						// found first.
