@@ -89,25 +89,25 @@ public class Stumps : MonoBehaviour
         return intersection;
     }
 
-    public bool TestBallCollision(Ball Ball)
+    public bool TestBallCollision(Ball ball)
     {
-        var Trajectory = Ball.CurrentTrajectory;
+        var trajectory = ball.CurrentTrajectory;
 
-        if (Trajectory == null)
+        if (trajectory == null)
         {
             return false;
         }
 
-        Vector3 Bounds = this.Bounds.transform.position;
+        Vector3 boundsPosition = Bounds.transform.position;
 
-        Vector3 ballpos = Ball.Position[0];
-        Vector3 nextballpos = Ball.Position[1];
+        Vector3 ballpos = ball.Position[0];
+        Vector3 nextballpos = ball.Position[1];
 
 
         Vector3 intersection;
         // The plane goes through the Bounds centre with this object's forward as its normal. The
         // ray is infinite, so the dot test below limits the hit to this frame's movement.
-        if (Math3d.LinePlaneIntersection(out intersection, ballpos, (nextballpos - ballpos).normalized, transform.forward, Bounds))
+        if (Math3d.LinePlaneIntersection(out intersection, ballpos, (nextballpos - ballpos).normalized, transform.forward, boundsPosition))
         {
             // Collision occurred on segment
 
@@ -123,7 +123,7 @@ public class Stumps : MonoBehaviour
             }
 
             Vector2 size = GetSize();
-            Vector2 planeDiff = intersection - Bounds;
+            Vector2 planeDiff = intersection - boundsPosition;
 
 
 
@@ -146,7 +146,7 @@ public class Stumps : MonoBehaviour
 
         // Find the closest collider to the ball in one of the stumps
 
-        float closestSqr = float.MaxValue;
+        float closestDistance = float.MaxValue;
         int closestIndex = 0;
 
         // Starts at 2 so only stumps are candidates, not the bails at 0-1. With fewer than three
@@ -155,9 +155,9 @@ public class Stumps : MonoBehaviour
         {
             var distance = Vector3.Distance(ball.Position[1], childRigidbodies[i].transform.position);
 
-            if (distance < closestSqr)
+            if (distance < closestDistance)
             {
-                closestSqr = distance;
+                closestDistance = distance;
                 closestIndex = i;
             }
         }
