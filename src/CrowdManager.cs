@@ -19,7 +19,7 @@ public class CrowdManager : MonoBehaviour
 	public MeshRenderer[] meshRenderers;
 	public MeshFilter[] meshFilters;
 
-    private bool doIt = false;
+    private bool renderPending = false;
 
     private MatchData matchData;
 
@@ -51,8 +51,8 @@ public class CrowdManager : MonoBehaviour
         AnimatorAwayTeam.Clear();
 
         matchData = ProfileManager.Instance.Profile.GetCurrentMatchData();
-        int h = matchData.Teams[0].TeamIndex;
-        int i = matchData.Teams[1].TeamIndex;
+        int homeTeamIndex = matchData.Teams[0].TeamIndex;
+        int awayTeamIndex = matchData.Teams[1].TeamIndex;
         for (int a = 0; a < CrowdHomeTeam.Length; a++)
         {
             AnimatorHomeTeam.AddRange(CrowdHomeTeam[a].GetComponentsInChildren<Animator>());
@@ -69,8 +69,8 @@ public class CrowdManager : MonoBehaviour
             SkinnedMeshRenderer skinnedMeshRenderer = CrowdHomeTeam[a].GetComponentInChildren<SkinnedMeshRenderer>();
             // Setting sharedMaterial recolours every renderer using that material, not just this
             // stand.
-            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorR", PlayerDatabase.TeamPrimaryColors[h]);
-            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorG", PlayerDatabase.TeamSecondaryColors[h]);
+            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorR", PlayerDatabase.TeamPrimaryColors[homeTeamIndex]);
+            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorG", PlayerDatabase.TeamSecondaryColors[homeTeamIndex]);
         }
         for (int d = 0; d < CrowdAwayTeam.Length; d++)
         {
@@ -79,8 +79,8 @@ public class CrowdManager : MonoBehaviour
 
             float e = Random.Range(0.5f, 1f);
             SkinnedMeshRenderer skinnedMeshRenderer = CrowdAwayTeam[d].GetComponentInChildren<SkinnedMeshRenderer>();
-            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorR", PlayerDatabase.TeamPrimaryColors[i]);
-            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorG", PlayerDatabase.TeamSecondaryColors[i]);
+            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorR", PlayerDatabase.TeamPrimaryColors[awayTeamIndex]);
+            skinnedMeshRenderer.sharedMaterial.SetColor("_ColorG", PlayerDatabase.TeamSecondaryColors[awayTeamIndex]);
         }
         EnableRender();
     }
@@ -134,7 +134,7 @@ public class CrowdManager : MonoBehaviour
         RenderCamera.enabled = true;
         // Marks a pending one-shot render; OnPostRender turns the camera off again after it has
         // drawn once.
-        doIt = true;
+        renderPending = true;
     }
 
     /// <summary>
@@ -142,26 +142,26 @@ public class CrowdManager : MonoBehaviour
     /// </summary>
     void OnPostRender()
     {
-        if(doIt == true)
+        if(renderPending == true)
         {
             RenderCamera.enabled = false;
-            doIt = !doIt;
+            renderPending = !renderPending;
         }
         
     }
 
 	private void InstanceMeshes()
 	{
-		int num = 0;
+		int slot = 0;
 		for (int i = 0; i < skinMeshRenderers.Length; i++)
 		{			
 			skinMeshRenderers[i].BakeMesh(skinMesh[i]);
 			for (int j = 0; j < 6; j++)
 			{
 				// Six slots per baked mesh: skinned renderer 1 fills slots 6 to 11.
-				num = i * 6 + j;
-				meshFilters[num].sharedMesh = skinMesh[i];
-				meshRenderers[num].sharedMaterial = skinMeshRenderers[i].sharedMaterial;
+				slot = i * 6 + j;
+				meshFilters[slot].sharedMesh = skinMesh[i];
+				meshRenderers[slot].sharedMaterial = skinMeshRenderers[i].sharedMaterial;
 			}
 		}
 	}
@@ -199,7 +199,7 @@ public class CrowdManager : MonoBehaviour
         float speed = 0.8f;
 
         // Random.Range with ints excludes the upper bound, so the variant index is 1 to 4.
-        int _crowdAnimation = UnityEngine.Random.Range(1, 5);
+        int indexNeg = UnityEngine.Random.Range(1, 5);
         
         if (matchData.HumanBatting)
         {
@@ -211,7 +211,7 @@ public class CrowdManager : MonoBehaviour
             }
             foreach (Animator anim in AnimatorHomeTeam)
             {
-                anim.SetInteger("negIndex", _crowdAnimation);
+                anim.SetInteger("negIndex", indexNeg);
                 anim.SetTrigger("negative");
             }
         }
@@ -225,7 +225,7 @@ public class CrowdManager : MonoBehaviour
             }
             foreach (Animator anim in AnimatorAwayTeam)
             {
-                anim.SetInteger("negIndex", _crowdAnimation);
+                anim.SetInteger("negIndex", indexNeg);
                 anim.SetTrigger("negative");
             }
         }
