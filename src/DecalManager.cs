@@ -7,10 +7,6 @@ public class DecalManager : MonoBehaviour
 	public Camera RenderCamera;
 	public RenderTexture RenderTexture;
 
-	public DecalManager()
-	{
-	}
-    
 	/// <summary>
 	/// Fills the decal sheet's text fields with player numbers and surnames, bowling team in slots
 	/// 0 to 10 and batting team in 11 to 21, then renders the sheet once to a texture.
@@ -33,22 +29,22 @@ public class DecalManager : MonoBehaviour
 			player_number[i + 11] = battingTeam.GetPlayerNumber(i).ToString();
 		}
         
-		int num = 0;
-		Text[] componentsInChildren = base.GetComponentsInChildren<Text>(true);
+		int playerIndex = 0;
+		Text[] texts = GetComponentsInChildren<Text>(true);
 		// Text children come in number then name pairs; more than 22 pairs would overrun the
 		// arrays.
-		for (int j = 0; j < componentsInChildren.Length; j = j + 2)
+		for (int j = 0; j < texts.Length; j = j + 2)
 		{
 			// A number of zero is shown blank.
-			if (player_number[num] == "0")
+			if (player_number[playerIndex] == "0")
 			{
-				player_number[num] = string.Empty;
+				player_number[playerIndex] = string.Empty;
 			}
-			componentsInChildren[j].text = player_number[num];            
-			componentsInChildren[j + 1].text = player_name[num];
-			num++;
+			texts[j].text = player_number[playerIndex];            
+			texts[j + 1].text = player_name[playerIndex];
+			playerIndex++;
 		}
-		base.StartCoroutine(this.RenderToTextureCoroutine());
+		StartCoroutine(RenderToTextureCoroutine());
 	}
 
 	private IEnumerator RenderToTextureCoroutine()
