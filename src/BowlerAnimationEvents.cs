@@ -8,9 +8,6 @@ public class BowlerAnimationEvents : MonoBehaviour {
     // Public Events
 
     public event Action RunInCompleteEvent;
-    /// <summary>
-    /// Attached to the Bowler prefab so the animator state machine can call these methods by name.
-    /// </summary>
     public event Action BowlCompleteEvent;
     public event Action BallCaughtEvent;
     public event Action BallFieldedEvent;
