@@ -540,7 +540,7 @@ public class Fielder : MonoBehaviour
 				Trajectory.MaxBounces = 8;
 				Trajectory.Generate();
 
-				Ball.Throw(Trajectory, global::Ball.Effect.None, false);
+				Ball.Throw(Trajectory, Ball.Effect.None, false);
 				hasBall = false;
 			}
 		}
@@ -1023,19 +1023,19 @@ public class Fielder : MonoBehaviour
 		// applied.
 		if (targetPositionSpeed > 50.0f)
 		{
-			ballEffect = global::Ball.Effect.SuperFire;
+			ballEffect = Ball.Effect.SuperFire;
 		}
 		else if (targetPositionSpeed > 37.5f)
 		{
-			ballEffect = global::Ball.Effect.Fire;
+			ballEffect = Ball.Effect.Fire;
 		}
 		else if (targetPositionSpeed > 12.5f)
 		{
-			ballEffect = global::Ball.Effect.Smoke;
+			ballEffect = Ball.Effect.Smoke;
 		}
 		else
 		{
-			ballEffect = global::Ball.Effect.Normal;
+			ballEffect = Ball.Effect.Normal;
 		}
 
 		NormalizedSwipeSpeedOfDelivery = currentNormalizedSwipeSpeed;
