@@ -340,9 +340,8 @@ public class Fielder : MonoBehaviour
 		Vector3 stumpsPosition = battingStumps.transform.position;
 		targetAreaCenter = new Vector3(stumpsPosition.x, 0.0f, stumpsPosition.z);
 		targetAreaCenter -= transform.forward * (targetAreaExtent.z + 1.0f);
-		// The area is moved sideways toward the striker's side by a small offset that reuses the
-		// 0.15 constant.
-		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * fielderPickupCloseAndQuickTime : battingStumps.transform.right * fielderPickupCloseAndQuickTime;
+		// The area is moved sideways toward the striker's side by a small offset of 0.15.
+		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * 0.15f : battingStumps.transform.right * 0.15f;
 		TargetArea.position = targetAreaCenter + Vector3.up * 0.0001f;
 		TargetArea.localScale = 2.0f * targetAreaExtent;
 
@@ -392,7 +391,7 @@ public class Fielder : MonoBehaviour
 
 				// Once the finger has moved more than 10 pixels from where it first touched down,
 				// the delivery length guide fades in.
-				if (Vector3.Magnitude(mousePosition - mouseInitialPosition) > MaxSpinAngle)
+				if (Vector3.Magnitude(mousePosition - mouseInitialPosition) > 10.0f)
 				{
 					if (!sceneGameplay.deliveryLengthOn)
 					{
@@ -457,7 +456,7 @@ public class Fielder : MonoBehaviour
 		targetAreaCenter = new Vector3(stumpsPosition.x, 0.0f, stumpsPosition.z); 
 		targetAreaCenter -= transform.forward * targetAreaExtent.z;
 		
-		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * fielderPickupCloseAndQuickTime : battingStumps.transform.right * fielderPickupCloseAndQuickTime;
+		targetAreaCenter += (sceneGameplay.Batters.Striker.HandIndex == 1) ? -battingStumps.transform.right * 0.15f : battingStumps.transform.right * 0.15f;
 
 		ScreenHUD screenHUD = sceneGameplay.ScreenHUD;
 		screenHUD.PreDeliveryReset();
@@ -525,16 +524,15 @@ public class Fielder : MonoBehaviour
 			{
 				Vector3 ballPosition = Ball.Position[1];
 				Vector3 fielderThrowDirection = new Vector3(Random.Range(-1.0f, 1.0f), 0.0f, Random.Range(-1.0f, 1.0f)).normalized;
-				// A random distance of 1.5 to 2.5 m is used, the lower bound reusing an animation
-				// length constant.
-				Vector3 targetPosition = Animator.transform.position + Random.Range(fielderCatchHighAnimationEndTime, 2.5f) * fielderThrowDirection;
+				// A random distance of 1.5 to 2.5 m is used.
+				Vector3 targetPosition = Animator.transform.position + Random.Range(1.5f, 2.5f) * fielderThrowDirection;
 				float initialVelocity = 0.5f;
 				
 				Trajectory.StartPosition = ballPosition;
 				Trajectory.TargetPosition = targetPosition;
 				Trajectory.Velocity = initialVelocity;
 				Trajectory.Gravity = -Physics.gravity.y;
-				Trajectory.BallRadius = 0.035f;
+				Trajectory.BallRadius = Ball.Radius;
 				Trajectory.Restitution = 0.2f;
 				Trajectory.FirstBounceAngle = 0.0f;
 				Trajectory.CurveStrength = 0.0f;
@@ -542,7 +540,7 @@ public class Fielder : MonoBehaviour
 				Trajectory.MaxBounces = 8;
 				Trajectory.Generate();
 
-				Ball.Throw(Trajectory, global::Ball.Effect.None, false);
+				Ball.Throw(Trajectory, Ball.Effect.None, false);
 				hasBall = false;
 			}
 		}
@@ -617,27 +615,27 @@ public class Fielder : MonoBehaviour
 			float catchPositionZTime = ballTrajectory.GetTimeAtZ(Animator.transform.position.z);
 			Vector3 catchPosition = ballTrajectory.GetPositionAt(catchPositionZTime);
 			Vector3 catchPositionXZ = new Vector3(catchPosition.x, 0.0f, catchPosition.z);
-			CatchAnimationParameters t_CatchAnimationParameters = new CatchAnimationParameters();
-			bool t_CatchPossible = sceneGameplay.Fielders.GetCatchAnimationParameters(this, ballTrajectory, catchPositionZTime, catchPosition, KeeperStrafeSpeed, ref t_CatchAnimationParameters, false, true);
-			Fielders.InterceptType t_InterceptType;
+			CatchAnimationParameters catchAnimationParameters = new CatchAnimationParameters();
+			bool catchPossible = sceneGameplay.Fielders.GetCatchAnimationParameters(this, ballTrajectory, catchPositionZTime, catchPosition, KeeperStrafeSpeed, ref catchAnimationParameters, false, true);
+			Fielders.InterceptType interceptType;
 
 			// Catch?
-			if (t_CatchPossible && t_CatchAnimationParameters.runSpeed <= 8.1756f)
+			if (catchPossible && catchAnimationParameters.runSpeed <= 8.1756f)
 			{
-				t_InterceptType = Fielders.InterceptType.Intercept;
+				interceptType = Fielders.InterceptType.Intercept;
 			} // Not far away from catch?
 			else
 			{
 				Vector3 animatorPosition = Animator.transform.position;
 				Vector3 currentFielderPosition = new Vector3(animatorPosition.x, 0.0f, animatorPosition.z);
-				t_CatchAnimationParameters.fieldPositionToRunTo = currentFielderPosition + 2.0f * (catchPositionXZ - currentFielderPosition).normalized;
-				t_CatchAnimationParameters.fielderRunDuration = 1.0f;
-				t_CatchAnimationParameters.runSpeed = 2.0f;
-				t_InterceptType = Fielders.InterceptType.Chase;
+				catchAnimationParameters.fieldPositionToRunTo = currentFielderPosition + 2.0f * (catchPositionXZ - currentFielderPosition).normalized;
+				catchAnimationParameters.fielderRunDuration = 1.0f;
+				catchAnimationParameters.runSpeed = 2.0f;
+				interceptType = Fielders.InterceptType.Chase;
 			}
 
-			CatchAnimationParameters = t_CatchAnimationParameters;
-			Intercept(t_InterceptType, true);
+			CatchAnimationParameters = catchAnimationParameters;
+			Intercept(interceptType, true);
 		}
 	}
 
@@ -846,7 +844,7 @@ public class Fielder : MonoBehaviour
 		// finger's movement, not from where it touched.
 		mousePositionOffset = (Vector2)targetPositionScreenSpace - mousePosition;
 
-		Vector3 mousePositionDpi = (Vector3)(mousePosition / dpi);
+		Vector3 mousePositionDpi = mousePosition / dpi;
 		initialPhysicalMousePosition = mousePositionDpi;
 		previousPhysicalMousePosition = mousePositionDpi;
 
@@ -1025,19 +1023,19 @@ public class Fielder : MonoBehaviour
 		// applied.
 		if (targetPositionSpeed > 50.0f)
 		{
-			ballEffect = global::Ball.Effect.SuperFire;
+			ballEffect = Ball.Effect.SuperFire;
 		}
 		else if (targetPositionSpeed > 37.5f)
 		{
-			ballEffect = global::Ball.Effect.Fire;
+			ballEffect = Ball.Effect.Fire;
 		}
 		else if (targetPositionSpeed > 12.5f)
 		{
-			ballEffect = global::Ball.Effect.Smoke;
+			ballEffect = Ball.Effect.Smoke;
 		}
 		else
 		{
-			ballEffect = global::Ball.Effect.Normal;
+			ballEffect = Ball.Effect.Normal;
 		}
 
 		NormalizedSwipeSpeedOfDelivery = currentNormalizedSwipeSpeed;
@@ -1081,12 +1079,12 @@ public class Fielder : MonoBehaviour
 	bool DetectWide()
 	{
 		Batsman striker = sceneGameplay.Batters.Striker;
-		Transform striker_AnimatorTransform = striker.Animator.transform;
+		Transform strikerAnimatorTransform = striker.Animator.transform;
 		Stumps stumps = sceneGameplay.Stumps[sceneGameplay.BattingEnd];
 		Vector3 ballPosition = Ball.Position[1];
 		Vector3 ballPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(ballPosition);
 
-		Vector3 strikerPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(striker_AnimatorTransform.position);
+		Vector3 strikerPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(strikerAnimatorTransform.position);
 		Vector3 leftFootPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(striker.LeftFootBone.position);
 		Vector3 rightFootPositionLocal = stumps.transform.worldToLocalMatrix.MultiplyPoint(striker.RightFootBone.position);
 
@@ -1129,7 +1127,7 @@ public class Fielder : MonoBehaviour
 		Vector2 mouseDeltaSinceTouchDown = mousePosition - initialMousePosition;
 		Camera camera = Camera.main;
 		Vector3 targetPositionOnScreen = camera.WorldToScreenPoint(targetPosition);
-		Vector3 newMousePositionOnScreen = (Vector3)((Vector2)targetPositionOnScreen + mouseDeltaSinceTouchDown);
+		Vector3 newMousePositionOnScreen = (Vector2)targetPositionOnScreen + mouseDeltaSinceTouchDown;
 		Ray screenRay = camera.ScreenPointToRay(newMousePositionOnScreen);
 
 		// Calculate touching point
@@ -1166,7 +1164,7 @@ public class Fielder : MonoBehaviour
 		{
 			// With input disabled the stored speed drops linearly by 40 per second and stops at
 			// zero, e.g. 12 in/s reaches zero after 0.3 s.
-			physicalSwipeSpeed = Mathf.Max(physicalSwipeSpeed - MaxBowlingSpeed * Time.deltaTime, 0.0f);
+			physicalSwipeSpeed = Mathf.Max(physicalSwipeSpeed - 40.0f * Time.deltaTime, 0.0f);
 		}
 
 		UpdatePowerBar();
@@ -1191,7 +1189,7 @@ public class Fielder : MonoBehaviour
 		Trajectory.Velocity = groundVelocity;
 
 		Trajectory.Gravity = -Physics.gravity.y;
-		Trajectory.BallRadius = 0.035f;
+		Trajectory.BallRadius = Ball.Radius;
 		Trajectory.Restitution = 0.5f;
 		Trajectory.FirstBounceAngle = bounceAngle;
 		Trajectory.CurveStrength = curveStrength;
@@ -1257,11 +1255,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(position, direction, 5.6f);
+			sceneGameplay.GameCamera.Teleport(position, direction, GameCamera.BowlingFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(position, direction, 5.0f, 5.6f);
+			sceneGameplay.GameCamera.UpdateTransform(position, direction, 5.0f, GameCamera.BowlingFov);
 		}
 	}
 
@@ -1344,9 +1342,8 @@ public class Fielder : MonoBehaviour
 			slopeAngle = -slopeAngle;
 		}
 
-		// The pitch is limited to between 40 degrees down and 10 degrees up, reusing MaxSpinAngle
-		// for the upper limit.
-		slopeAngle = Mathf.Clamp(slopeAngle, -40.0f, MaxSpinAngle);
+		// The pitch is limited to between 40 degrees down and 10 degrees up.
+		slopeAngle = Mathf.Clamp(slopeAngle, -40.0f, 10.0f);
 		Quaternion slopeRotation = Quaternion.AngleAxis(-slopeAngle, sceneGameplay.GameCamera.transform.right);
 		direction = slopeRotation * groundPlaneDirection;
 
@@ -1384,8 +1381,8 @@ public class Fielder : MonoBehaviour
 
 		// 114.59156 is 2 * 180/pi, which turns the half-angle in radians into a full angle in
 		// degrees; the result is made vertical and clamped to 1–50 degrees.
-		float fieldOfView2_ = 114.59156f * (Mathf.Atan(0.5f * frustumPlaneorigWidth / dist));
-		float fieldOfView = fieldOfView2_ / camera.aspect;
+		float horizontalFieldOfView = 114.59156f * (Mathf.Atan(0.5f * frustumPlaneorigWidth / dist));
+		float fieldOfView = horizontalFieldOfView / camera.aspect;
 		fieldOfView = Mathf.Clamp(fieldOfView, 1.0f, 50.0f);
 
 		if (instant)
@@ -1413,11 +1410,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, 3.0f);
+			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, GameCamera.BatsmanFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.0f, 3.0f);
+			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.0f, GameCamera.BatsmanFov);
 		}
 	}
 
@@ -1436,11 +1433,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, 4.0f);
+			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, GameCamera.LBWFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.5f, 4.0f);
+			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 1.5f, GameCamera.LBWFov);
 		}
 	}
 
@@ -1509,11 +1506,11 @@ public class Fielder : MonoBehaviour
 
 		if (instant)
 		{
-			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, 2.5f);
+			sceneGameplay.GameCamera.Teleport(cameraPosition, direction, GameCamera.KeeperFov);
 		}
 		else
 		{
-			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 2.0f, 2.5f);
+			sceneGameplay.GameCamera.UpdateTransform(cameraPosition, direction, 2.0f, GameCamera.KeeperFov);
 		}
 	}
 
@@ -1680,8 +1677,8 @@ public class Fielder : MonoBehaviour
 				float scale = desiredSpeed / clampedSpeed;
 					
 				// Determine strafe direction
-				Matrix4x4 localToWorld = Animator.transform.worldToLocalMatrix;
-				Vector3 localInterceptPosition = localToWorld.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
+				Matrix4x4 worldToLocal = Animator.transform.worldToLocalMatrix;
+				Vector3 localInterceptPosition = worldToLocal.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
 
 				if (localInterceptPosition.x >= 0.0f)
 				{
@@ -1772,8 +1769,8 @@ public class Fielder : MonoBehaviour
 				Animator.speed = runSpeed / KeeperStrafeSpeed;
 				
 				// Determine strafe direction
-				Matrix4x4 localToWorld = Animator.transform.worldToLocalMatrix;
-				Vector3 localInterceptPosition = localToWorld.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
+				Matrix4x4 worldToLocal = Animator.transform.worldToLocalMatrix;
+				Vector3 localInterceptPosition = worldToLocal.MultiplyPoint(CatchAnimationParameters.fieldPositionToRunTo);
 
 				if (localInterceptPosition.x >= 0.0f)
 				{
