@@ -121,6 +121,8 @@ public class LoadingScreen : MonoBehaviour
 			else
 			{
 				//there is no next match recorded so just show normal loading screen
+				// LoadComplete relies on this reset: a BuyTickets request with no fixture
+				// behaves like Normal.
 				this.type = Type.Normal;
 				DisableGroup(NextMatchCanvasGroup);
 			}
