@@ -88,14 +88,14 @@ public class ScreenTeamSelectQuickPlay : Screen
         TeamSelectButtons[6] = ButtonSixers;
         TeamSelectButtons[7] = ButtonThunder;
 
-        TeamColours[0] = PlayerDatabase.TeamColors[(int)Teams.LightWeaver];
-        TeamColours[1] = PlayerDatabase.TeamColors[(int)Teams.Sunraiser];
-        TeamColours[2] = PlayerDatabase.TeamColors[(int)Teams.Fabrictown];
-        TeamColours[3] = PlayerDatabase.TeamColors[(int)Teams.Galacticore];
-        TeamColours[4] = PlayerDatabase.TeamColors[(int)Teams.Nuberran];
-        TeamColours[5] = PlayerDatabase.TeamColors[(int)Teams.Katina];
-        TeamColours[6] = PlayerDatabase.TeamColors[(int)Teams.Danville];
-        TeamColours[7] = PlayerDatabase.TeamColors[(int)Teams.Dundaga];
+        TeamColours[0] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Strikers];
+        TeamColours[1] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Heat];
+        TeamColours[2] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Hurricanes];
+        TeamColours[3] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Renegades];
+        TeamColours[4] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Stars];
+        TeamColours[5] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Scorchers];
+        TeamColours[6] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Sixers];
+        TeamColours[7] = PlayerDatabase.TeamColors[(int)PlayerDatabase.TeamName.Thunder];
 
         for (int i = 0; i < TeamSelectButtons.Length; ++i)
         {
@@ -165,7 +165,7 @@ public class ScreenTeamSelectQuickPlay : Screen
     /// </summary>
     public void ButtonScorchers_OnClick()
     {
-        SelectTeam((int)Teams.Katina);
+        SelectTeam((int)PlayerDatabase.TeamName.Scorchers);
 
         if(SelectionMade != null)
         {
@@ -175,7 +175,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonThunder_OnClick()
     {
-        SelectTeam((int)Teams.Dundaga);
+        SelectTeam((int)PlayerDatabase.TeamName.Thunder);
 
         if (SelectionMade != null)
         {
@@ -185,7 +185,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonHurricanes_OnClick()
     {
-        SelectTeam((int)Teams.Fabrictown);
+        SelectTeam((int)PlayerDatabase.TeamName.Hurricanes);
 
         if (SelectionMade != null)
         {
@@ -195,7 +195,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonHeat_OnClick()
     {
-        SelectTeam((int)Teams.Sunraiser);
+        SelectTeam((int)PlayerDatabase.TeamName.Heat);
 
         if (SelectionMade != null)
         {
@@ -205,7 +205,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonStrikers_OnClick()
     {
-        SelectTeam((int)Teams.LightWeaver);
+        SelectTeam((int)PlayerDatabase.TeamName.Strikers);
 
         if (SelectionMade != null)
         {
@@ -215,7 +215,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonRenegades_OnClick()
     {
-        SelectTeam((int)Teams.Galacticore);
+        SelectTeam((int)PlayerDatabase.TeamName.Renegades);
 
         if (SelectionMade != null)
         {
@@ -225,7 +225,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonSixers_OnClick()
     {
-        SelectTeam((int)Teams.Danville);
+        SelectTeam((int)PlayerDatabase.TeamName.Sixers);
 
         if (SelectionMade != null)
         {
@@ -235,7 +235,7 @@ public class ScreenTeamSelectQuickPlay : Screen
 
     public void ButtonStars_OnClick()
     {
-        SelectTeam((int)Teams.Nuberran);
+        SelectTeam((int)PlayerDatabase.TeamName.Stars);
 
         if (SelectionMade != null)
         {
