@@ -108,7 +108,6 @@ public class ScreenHUD : Screen
 
 	MatchData matchData;
 
-	PlayerDatabase playerDatabase;
 	ProfileManager profileManager;
 	Profile profile;
 	
@@ -118,7 +117,6 @@ public class ScreenHUD : Screen
 
 		SetBestDistance(0);
 
-		playerDatabase = PlayerDatabase.Instance;
 		profileManager = ProfileManager.Instance;
 		profile = profileManager.Profile;
 		matchData = profile.GetCurrentMatchData();
